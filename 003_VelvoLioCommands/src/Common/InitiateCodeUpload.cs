@@ -1,0 +1,12 @@
+using VelvoLio.Common;
+using VelvoLio.Interface;
+
+namespace VelvoLio.Commands.Common
+{
+	/// <summary>
+	/// Initiate code upload.
+	/// </summary>
+	public class InitiateCodeUpload : IResponseParser
+	{
+	}
+}

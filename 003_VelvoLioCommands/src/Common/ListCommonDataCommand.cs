@@ -1,0 +1,27 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using VelvoLio.Common;
+using VelvoLio.Interface;
+
+namespace VelvoLio.Commands.Common
+{
+	/// <summary>
+	/// List common data command.
+	/// </summary>
+	class ListCommonDataCommand : IResponseParser
+	{
+		/// <summary>
+		/// Gets the double.
+		/// </summary>
+		/// <returns>The double.</returns>
+		/// <param name="data">Data.</param>
+		public double GetDouble(byte[] data)
+		{
+			int intLen = Utility.Instance.GetDataLength(data);
+			var dataArr = data.Skip(17).Take(intLen).ToArray();
+			// Reads the first eight payload bytes in host byte order; fewer than eight throws.
+			return BitConverter.ToDouble(dataArr, 0);
+		}
+	}
+}

@@ -1,0 +1,11 @@
+using VelvoLio.Interface;
+
+namespace VelvoLio.Commands.Common
+{
+	/// <summary>
+	/// Probe sleep.
+	/// </summary>
+	class ProbeSleep : IResponseParser
+	{
+	}
+}

@@ -1,0 +1,25 @@
+using System;
+using System.Linq;
+using VelvoLio.Common;
+using VelvoLio.Interface;
+namespace VelvoLio.Commands.Common
+{
+	/// <summary>
+	/// Route table command.
+	/// </summary>
+	class RouteTableCommand : IResponseParser
+	{
+		/// <summary>
+		/// Gets the double data.
+		/// </summary>
+		/// <returns>The double.</returns>
+		/// <param name="data">Data.</param>
+		public double GetDouble(byte[] data)
+		{
+			int intLen = Utility.Instance.GetDataLength(data);
+			var dataArr = data.Skip(17).Take(intLen).ToArray();
+			// Reads the first eight payload bytes in host byte order; fewer than eight throws.
+			return BitConverter.ToDouble(dataArr, 0);
+		}
+	}
+}

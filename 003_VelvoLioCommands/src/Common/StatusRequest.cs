@@ -1,0 +1,11 @@
+using VelvoLio.Interface;
+
+namespace VelvoLio.Commands.Common
+{
+	/// <summary>
+	/// Status request.
+	/// </summary>
+	class StatusRequest : IResponseParser
+	{
+	}
+}

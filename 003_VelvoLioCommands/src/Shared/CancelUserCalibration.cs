@@ -1,0 +1,15 @@
+using VelvoLio.Interface;
+
+namespace VelvoLio.Commands.Shared
+{
+    /// <summary>
+    /// Placeholder with no parser; it implements no interface.
+    /// </summary>
+    internal class CancelUserCalibration
+    {
+        public CancelUserCalibration()
+        {
+
+        }
+    }
+}

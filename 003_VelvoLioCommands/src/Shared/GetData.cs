@@ -1,0 +1,18 @@
+using VelvoLio.Common;
+using VelvoLio.Interface;
+using System;
+
+namespace VelvoLio.Commands.Shared
+{
+    /// <summary>
+    /// Returns the float list built by Utility.GetFloatDataList unchanged.
+    /// </summary>
+    public class GetData : IResponseParser
+    {
+        public object GetGenericData(byte[] data, Type dataType)
+        {
+            var list = Utility.Instance.GetFloatDataList(data);
+            return list;
+        }
+    }
+}

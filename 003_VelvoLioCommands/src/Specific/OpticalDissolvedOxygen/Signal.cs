@@ -1,0 +1,15 @@
+using VelvoLio.Common;
+using VelvoLio.Interface;
+using System;
+
+namespace VelvoLio.Commands.Specific.OpticalDissolvedOxygen
+{
+    class Signal : IResponseParser
+    {
+        public object GetGenericData(byte[] data, Type dataType)
+        {
+            // Several values are returned together as a list of floats.
+            return Utility.Instance.GetFloatDataList(data);
+        }
+    }
+}

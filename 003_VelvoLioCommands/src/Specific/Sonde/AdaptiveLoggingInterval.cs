@@ -1,0 +1,15 @@
+using VelvoLio.Common;
+using VelvoLio.Interface;
+using System;
+
+namespace VelvoLio.Commands.Specific.Sonde
+{
+    class AdaptiveLoggingInterval : IResponseParser
+    {
+        public object GetGenericData(byte[] data, Type dataType)
+        {
+            // The interval comes back as a float from the shared helper, with no conversion.
+            return Utility.Instance.GetFloatFromBytes(data);
+        }
+    }
+}

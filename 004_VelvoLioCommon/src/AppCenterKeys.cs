@@ -1,0 +1,7 @@
+namespace VelvoLio.Common
+{
+    public class AppCenterKeys
+    {
+        public const string ANDROID = "<APP_CENTER_ANDROID_APP_SECRET>";
+    }
+}

@@ -1,0 +1,12 @@
+namespace VelvoLio.Common
+{
+	/// <summary>
+	/// Unknown is 0, so a default-initialised status reads as Unknown.
+	/// </summary>
+	public enum SondeDeploymentStatus
+    {
+       Unknown = 0,
+       Deployed = 1,
+       Idle = 2
+    }
+}

@@ -1,0 +1,13 @@
+namespace VelvoLio.Models.Domain.Enums
+{
+    /// <summary>
+    /// Quality rating in which zero means Bad, so an unset value reads as Bad.
+    /// </summary>
+    public enum QCValue
+    {
+        Bad = 0,
+        OK = 1,
+        Good = 2,
+        Unknown = 3
+    }
+}

@@ -1,0 +1,67 @@
+using System;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using Xamarin.Essentials;
+using VelvoLio.Controllers.Functionality;
+using VelvoLio.Shared.Extensions;
+using VelvoLio.Models;
+using VelvoLio.ConnectivityHelper;
+using VelvoLio.Common;
+using VelvoLio.CalibrationEngine.SensorDevices;
+using VelvoLio.CalibrationEngine.InstrumentDevices;
+using VelvoLio.Common.Classes;
+using VelvoLio.Localization;
+using VelvoLio.Shared.ViewModels.Misc;
+using VelvoLio.CalibrationEngine.SupportModels.AddressDataModels;
+using VelvoLio.Models.ResponseModels;
+
+namespace VelvoLio.Shared
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class CalibrationMainPage : ContentPage
+    {
+        private CalibrationMainPageViewModel calibrationMainPageViewModel;
+
+        public CalibrationMainPage()
+        {
+            InitializeComponent();
+            // The busy flag is raised before the view model is built, so loading starts out marked
+            // busy.
+            LiveDataController.Instance.IsBusy = true;
+            calibrationMainPageViewModel = new CalibrationMainPageViewModel();
+            // All XAML bindings, including the progress overlay's visibility, resolve against this
+            // view model.
+            BindingContext = calibrationMainPageViewModel;
+        }
+
+        private async void Fdom_Clicked(object sender, EventArgs e)
+        {
+           
+        }
+
+        private async void lvInstrumentAndSensorsDevices_ItemTapped(object sender, ItemTappedEventArgs e)
+        {
+            // The tap action depends only on the view model's current deployment status, not on
+            // which entry was tapped, except in the Deployed branch.
+            if (calibrationMainPageViewModel.CurrentSondeDeployedStatus== SondeDeploymentStatus.Deployed)
+            {
+                // The "as" cast gives null for items that are not address entries, so such taps
+                // are ignored.
+                AddressDataParamListModel addressDevice = (e.Item as AddressDataParamListModel);
+                if (addressDevice != null)
+                {
+                    int Port = addressDevice.Port;
+                }               
+            }
+            else if(calibrationMainPageViewModel.CurrentSondeDeployedStatus == SondeDeploymentStatus.PreDeployed)
+            {
+                // DisplayAlert returns true only when the user picks "Yes", so the deployment is
+                // stopped only on explicit confirmation; "No" or dismissal leaves it running.
+                if(await DisplayAlert("Stop Deployment","Sonde Deployed. Do you want to stop deployment?","Yes","No"))
+                    calibrationMainPageViewModel.StopSondeDeployment();
+            }
+            else
+                calibrationMainPageViewModel.IsSondeDeployed();
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using VelvoLio.Models;
+using VelvoLio.Shared.ViewModels.Deployment;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace VelvoLio.Shared.Pages.Deployment
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class BasicTemplatePage : ContentPage
+    {
+    }
+}

@@ -1,0 +1,12 @@
+namespace VelvoLio
+{
+    /// <summary>
+    /// Distinct type lets each platform renderer draw it differently.
+    /// </summary>
+    public class CircleImage : Xamarin.Forms.Image
+    {
+        public CircleImage()
+        {
+        }
+    }
+}
