@@ -1,5 +1,3 @@
-using VelvoLio.Common.Attribute;
-
 namespace VelvoLio.Common
 {
     /// <summary>

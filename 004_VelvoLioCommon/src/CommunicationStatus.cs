@@ -8,6 +8,8 @@ namespace VelvoLio.Common
         Unknown = 0,
         Alive = 1,
         Interrupted = 2,
-        Disconnected = 3
+        Disconnected = 3,
+        Connected = Alive,
+        READY = Alive
     }
 }

@@ -7,6 +7,13 @@ namespace VelvoLio.Common
     {
 		Sat = 0,
 		Local = 1,
-        Mgl = 2
+        Mgl = 2,
+        // Names used by the calibration pages: % Sat, % Local and mg/L.
+        AtmosphericCalib = Sat,
+        AirSaturation = Sat,
+        DOCalibration = Local,
+        BarometerPressure = Local,
+        OneZero = Mgl,
+        Salinity = Mgl
     }
 }

@@ -8,6 +8,15 @@ namespace VelvoLio.Common
        RecordedDataPage,
        DeploymentTemplatePage,
        SiteManagementLandingPage,
-       TransferBinPage
+       TransferBinPage,
+       None,
+       UploadPage,
+       DownloadPage,
+       UploadFileTransferPage,
+       DownloadFileTransferPage,
+       ManualTransferMode,
+       DATA_MANAGEMENT = RecordedDataPage,
+       DeploymentTemplate = DeploymentTemplatePage,
+       TransferSelection = SiteManagementLandingPage
     }
 }

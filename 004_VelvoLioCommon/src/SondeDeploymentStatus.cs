@@ -7,6 +7,16 @@ namespace VelvoLio.Common
     {
        Unknown = 0,
        Deployed = 1,
-       Idle = 2
+       Idle = 2,
+       PreDeployed = 3,
+       DeepIdle = 4,
+       Started = Deployed,
+       Deploying = Deployed,
+       StillDeploying = Deployed,
+       IDLE = Idle,
+       Undeployed = Idle,
+       NotDeployed = Idle,
+       NotDeploying = Idle,
+       Stopped = Idle
     }
 }

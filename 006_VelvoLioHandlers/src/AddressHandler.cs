@@ -28,7 +28,7 @@ namespace VelvoLio.Handlers
 		/// contains the measurement, FirstOrDefault yields null and DestinationAddress becomes
 		/// null.
 		/// </summary>
-		public void SetDestinationAddress(int deviceMeasurement, List<AddressDataParamListModel> deviceTypeCodeList)
+		public void SetDestinationAddress(int deviceMeasurement, List<AddressDataParamListModel> deviceTypeCodeList = null)
 		{
 			if(deviceMeasurement == 0)
 			{

@@ -153,7 +153,7 @@ namespace VelvoLio.Parser
                         parser = new UserCalibrationValidation();
                         break;
                     case 16:
-                        parser = new SensorRange();
+                        parser = new VelvoLio.Commands.Shared.SensorRange();
                         break;
                     case 17:
                         parser = new TemporaryParameterList();

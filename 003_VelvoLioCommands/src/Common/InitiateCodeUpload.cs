@@ -8,5 +8,9 @@ namespace VelvoLio.Commands.Common
 	/// </summary>
 	public class InitiateCodeUpload : IResponseParser
 	{
+		public object GetGenericData(byte[] data, System.Type dataType)
+		{
+			return null;
+		}
 	}
 }

@@ -11,6 +11,11 @@ namespace VelvoLio.Commands.Common
 	/// </summary>
 	class ListCommonDataCommand : IResponseParser
 	{
+		public object GetGenericData(byte[] data, System.Type dataType)
+		{
+			return null;
+		}
+
 		/// <summary>
 		/// Gets the double.
 		/// </summary>

@@ -9,6 +9,11 @@ namespace VelvoLio.Commands.Common
 	/// </summary>
 	class RouteTableCommand : IResponseParser
 	{
+		public object GetGenericData(byte[] data, System.Type dataType)
+		{
+			return null;
+		}
+
 		/// <summary>
 		/// Gets the double data.
 		/// </summary>

@@ -10,6 +10,11 @@ namespace VelvoLio.Commands.Common
 	/// </summary>
 	public class SerialNumberCommand : IResponseParser
 	{
+		public object GetGenericData(byte[] data, System.Type dataType)
+		{
+			return null;
+		}
+
 		/// <summary>
 		/// Gets the double data.
 		/// </summary>

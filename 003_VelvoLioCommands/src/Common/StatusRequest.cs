@@ -7,5 +7,9 @@ namespace VelvoLio.Commands.Common
 	/// </summary>
 	class StatusRequest : IResponseParser
 	{
+		public object GetGenericData(byte[] data, System.Type dataType)
+		{
+			return null;
+		}
 	}
 }

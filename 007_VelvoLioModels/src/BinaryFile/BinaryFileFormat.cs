@@ -94,7 +94,11 @@ namespace VelvoLio.Models.BinaryFile
     {
         DatatypeRecord = 0,
         DataRecord = 1,
-        SiteRecord = 2
+        SiteRecord = 2,
+        RecordTypeEsl = DatatypeRecord,
+        RecordTypeChain = DatatypeRecord,
+        RecordTypeData = DataRecord,
+        RecordTypeSite = SiteRecord
     }
 
     public enum TimeZone

@@ -8,6 +8,16 @@ namespace VelvoLio.Models.Domain.Enums
         Bad = 0,
         OK = 1,
         Good = 2,
-        Unknown = 3
+        Unknown = 3,
+        Warning = 4,
+        Invalid = 5,
+        Low = Bad,
+        Medium = OK,
+        High = Good,
+        BadQCScore = Bad,
+        OkQCScore = OK,
+        GreatQCScore = Good,
+        Error = Bad,
+        None = Unknown
     }
 }

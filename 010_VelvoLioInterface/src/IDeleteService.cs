@@ -1,0 +1,7 @@
+namespace VelvoLio.Interfaces
+{
+    public interface IDeleteService
+    {
+        bool DeleteFileFromDownload(string fileName, string folderName);
+    }
+}

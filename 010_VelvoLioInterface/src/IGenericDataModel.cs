@@ -1,0 +1,7 @@
+namespace VelvoLio.Interface
+{
+    public interface IGenericDataModel
+    {
+        object Response { get; }
+    }
+}
