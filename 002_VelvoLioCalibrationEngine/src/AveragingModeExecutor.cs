@@ -1,4 +1,5 @@
 using VelvoLio.CalibrationInterface;
+using VelvoLio.Common;
 using VelvoLio.Controller;
 using System;
 using System.Collections.Generic;

@@ -33,7 +33,7 @@ namespace VelvoLio.CalibrationEngine
 
         /// <summary>
         /// The arguments are not used. The result depends only on whether a sonde is found in the
-        /// network and reports Deployed. An Unknown or Undeployed status gives false.
+        /// network and reports Undeployed. An Unknown or Deployed status gives false.
         /// </summary>
         public async Task<bool> CanCalibrate(IDeviceDetail sensorToCalibrate, IDeviceParameter pararmeterToCalibrate)
         {
@@ -42,7 +42,7 @@ namespace VelvoLio.CalibrationEngine
             if (AddressUtility.IsSondeAvailableInExoNetwork(exoNetwork, out sondeAddress))
             {
                 var deploymentStatus = await GetDeploymentStatus(sondeAddress);
-                if (deploymentStatus == SondeDeploymentStatus.Deployed)
+                if (deploymentStatus == SondeDeploymentStatus.Undeployed)
                 {
                     return true;
                 }
@@ -72,7 +72,7 @@ namespace VelvoLio.CalibrationEngine
         }
 
         /// <summary>
-        /// Picks the device through CalibrationUtility, not the private GetDeviceDetail below.
+        /// Picks the device through CalibrationUtility, which uses GetDeviceDetail below.
         /// </summary>
         public async Task<int?> GetNoOfCalibrationPoint(IDeviceParameter deviceParameter)
         {
@@ -84,7 +84,7 @@ namespace VelvoLio.CalibrationEngine
         /// Returns the first device whose calibratable parameters include a matching measurement,
         /// or null if none does. Devices with a null parameter list are skipped.
         /// </summary>
-        private IDeviceDetail GetDeviceDetail(IDeviceParameter deviceParameter)
+        internal static IDeviceDetail GetDeviceDetail(IList<IDeviceDetail> exoNetwork, IDeviceParameter deviceParameter)
         {
             foreach (var detailItem in exoNetwork)
             {
@@ -115,13 +115,13 @@ namespace VelvoLio.CalibrationEngine
             IList<GenericDataModel> deploymentState = await commandExecutor.ExecuteGetAsync(commands) ;
             if (deploymentState.Count > 0)
             {
-                // A response text of "0" is read as Deployed; any other value is read as
-                // Undeployed.
+                // A response text of "0" (not logging) is read as Undeployed; any other value is
+                // read as Deployed.
                 if (deploymentState[0].Response.ToString() == "0")
                 {
-                    return SondeDeploymentStatus.Deployed;
+                    return SondeDeploymentStatus.Undeployed;
                 }
-                return SondeDeploymentStatus.Undeployed;
+                return SondeDeploymentStatus.Deployed;
             }
             return SondeDeploymentStatus.Unknown;
         }

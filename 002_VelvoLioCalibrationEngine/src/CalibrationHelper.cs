@@ -17,8 +17,8 @@ namespace VelvoLio.CalibrationEngine
         }
 
         /// <summary>
-        /// Same rules as in CalibrationExecutor: no response gives Unknown, "0" gives Deployed, and
-        /// anything else gives Undeployed.
+        /// Same rules as in CalibrationExecutor: no response gives Unknown, "0" (not logging) gives
+        /// Undeployed, and anything else gives Deployed.
         /// </summary>
         public async Task<SondeDeploymentStatus> GetDeploymentStatus(byte[] sondeAddress)
         {
@@ -36,16 +36,16 @@ namespace VelvoLio.CalibrationEngine
             {
                 if (deploymentState[0].Response.ToString() == "0")
                 {
-                    return SondeDeploymentStatus.Deployed;
+                    return SondeDeploymentStatus.Undeployed;
                 }
-                return SondeDeploymentStatus.Undeployed;
+                return SondeDeploymentStatus.Deployed;
             }
             return SondeDeploymentStatus.Unknown;
         }
 
         /// <summary>
         /// Makes up to 3 rounds of sending a stop command and then reading the status back. The
-        /// first round whose status is Deployed returns true; otherwise the result is false.
+        /// first round whose status is Undeployed returns true; otherwise the result is false.
         /// </summary>
         public async Task<bool> StopDeployment(byte[] sondeAddress)
         {
@@ -53,7 +53,7 @@ namespace VelvoLio.CalibrationEngine
             {
                 await SendStopDeploymentCommand(sondeAddress);
                 SondeDeploymentStatus status = await GetDeploymentStatus(sondeAddress);
-                if (status == SondeDeploymentStatus.Deployed)
+                if (status == SondeDeploymentStatus.Undeployed)
                 {
                     return true;
                 }

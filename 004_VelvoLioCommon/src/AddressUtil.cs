@@ -27,10 +27,7 @@ namespace VelvoLio.Common
 
             // Any of the four sonde hardware types counts; when several are present, the one
             // earliest in the list wins.
-            var sonde = exoNetwork.FirstOrDefault(a => a.GetHardwareType() == HardwareType.DG_Ex_Sonde_S1
-            || a.GetHardwareType() == HardwareType.DG_Ex_Sonde_S2
-            || a.GetHardwareType() == HardwareType.DG_Ex_Sonde_D1
-            || a.GetHardwareType() == HardwareType.DG_Ex_Sonde_D2);
+            var sonde = exoNetwork.FirstOrDefault(a => IsSonde(a.GetHardwareType()));
 
 
             if (sonde != null)
@@ -40,6 +37,14 @@ namespace VelvoLio.Common
             }
 
             return result;
+        }
+
+        public static bool IsSonde(HardwareType hardwareType)
+        {
+            return hardwareType == HardwareType.DG_Ex_Sonde_S1
+            || hardwareType == HardwareType.DG_Ex_Sonde_S2
+            || hardwareType == HardwareType.DG_Ex_Sonde_D1
+            || hardwareType == HardwareType.DG_Ex_Sonde_D2;
         }
 
         public static bool IsWiperAvailableInExoNetwork(IList<AddressDataParamListModel> exoNetwork, out byte[] wiperAddress)

@@ -98,7 +98,8 @@ namespace VelvoLio.Controllers
         }
         private static byte[] GetSondeAddress()
         {
-            return LiveDataController.Instance.DeviceTypeCodeList.Where(data => data.ListCode.Contains((int)MeasurementDevice.Wiper)).Select(data => data.Address).FirstOrDefault();
+            // The sonde is the device that lists code 41.
+            return LiveDataController.Instance.DeviceTypeCodeList.Where(data => data.ListCode.Contains(41)).Select(data => data.Address).FirstOrDefault();
         }
         private static byte[] GetTemperatureSensorAddress()
         {

@@ -1,15 +1,11 @@
 using System;
 using Xamarin.Forms;
-using VelvoLio.Controllers.Configuration;
-using VelvoLio.Controllers.Communication;
-using VelvoLio.Interface.ViewModel;
 using VelvoLio.Models.ResponseModels;
 using VelvoLio.Shared;
 using VelvoLio.Shared.Helpers;
 using VelvoLio.Shared.ViewModels;
 using VelvoLio.Controllers;
 using VelvoLio.Controllers.Functionality;
-using VelvoLio.Controllers.Helper;
 using VelvoLio.Interface;
 using VelvoLio.Shared.ViewModels.Misc;
 
@@ -19,6 +15,7 @@ namespace VelvoLio.Shared
     public partial class Calibration : ContentPage
     {
         private CalibrationViewModel calibrationViewModel;
+        private AddressDataParamListModel sensor;
 
         public Calibration(AddressDataParamListModel selectedSensor)
         {
@@ -28,6 +25,7 @@ namespace VelvoLio.Shared
 
             this.InitializeComponent();
                         
+            sensor = selectedSensor;
             calibrationViewModel = new CalibrationViewModel(selectedSensor);
 
             // Set after InitializeComponent so the XAML bindings resolve against this view model,

@@ -3,16 +3,10 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Essentials;
 using VelvoLio.Controllers.Functionality;
-using VelvoLio.Shared.Extensions;
 using VelvoLio.Models;
-using VelvoLio.ConnectivityHelper;
 using VelvoLio.Common;
-using VelvoLio.CalibrationEngine.SensorDevices;
-using VelvoLio.CalibrationEngine.InstrumentDevices;
-using VelvoLio.Common.Classes;
 using VelvoLio.Localization;
 using VelvoLio.Shared.ViewModels.Misc;
-using VelvoLio.CalibrationEngine.SupportModels.AddressDataModels;
 using VelvoLio.Models.ResponseModels;
 
 namespace VelvoLio.Shared

@@ -12,6 +12,7 @@ namespace VelvoLio.Shared
     public partial class DOCalibration : ContentPage
     {
         DOCalibrationVM doCalibrationVM;
+        AddressDataParamListModel sensor;
         public DOCalibration(AddressDataParamListModel selectedSensor)
         {
             sensor=selectedSensor;

@@ -16,6 +16,7 @@ namespace VelvoLio.Shared
     {
         private ICommandExecutor commandExecutor;
         private ICommunicationController communicationController;
+        private List<AddressDataParamListModel> addressDataParamListModels;
 
 
         public ExoInformation(ICommandExecutor commandExecutor, ICommunicationController communicationController)

@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 using VelvoLio.Models;
 using VelvoLio.Localization;
 using VelvoLio.Shared.ViewModels.Misc;
-using VelvoLio.Controllers.Communication;
 using VelvoLio.Controllers.Functionality;
 namespace VelvoLio.Shared
 {

@@ -3,14 +3,10 @@ using System;
 using Xamarin.Forms;
 
 using VelvoLio.Shared.ViewModels.Dashboard;
-using VelvoLio.Shared.Views.Setup;
-using VelvoLio.Shared.Views.Dashboard;
 using VelvoLio.Models;
 using Rg.Plugins.Popup.Services;
-using VelvoLio.Shared.Views.Popups;
 using VelvoLio.Shared.ViewModels.DataModels;
 using Xamarin.Essentials;
-using VelvoLio.Common.Extensions;
 
 namespace VelvoLio.Shared
 {

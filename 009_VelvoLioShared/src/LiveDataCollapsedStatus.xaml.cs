@@ -62,7 +62,7 @@ namespace VelvoLio.Shared
 			BindingContext = vmLiveData;
 			vmLiveData.TurnOnLiveData();
 			vmLiveData.GetDataFirstTime();
-			MessagingCenter.Subscribe<string>(this, "DeviceInterrupted", OnDeviceConnectionInterrupted);
+			MessagingCenter.Subscribe<string>(Application.Current, "DeviceInterrupted", OnDeviceConnectionInterrupted);
 			vmLiveData.SubscribeMessages();
 		}
 
@@ -131,7 +131,7 @@ namespace VelvoLio.Shared
         {
 			gdIntervalSelector.IsVisible = false;
 			gdLayover.IsVisible = false;
-			vmLiveData.SetLiveInterval();
+			vmLiveData.SetLiveInterval(entryValue.Text);
 		}
 
 		void btnCancel_Clicked(object sender, System.EventArgs e)

@@ -37,7 +37,7 @@ namespace StandInSonde
         private long clockOffset;
         private byte sample;
 
-        public Sonde()
+        private Sonde()
         {
             Modules = new List<Module>
             {

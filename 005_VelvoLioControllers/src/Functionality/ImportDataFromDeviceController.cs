@@ -6,7 +6,6 @@ using VelvoLio.Interfaces;
 using VelvoLio.Models;
 using VelvoLio.Models.AppConstants;
 using VelvoLio.Models.BinaryFile;
-using VelvoLio.Models.DataConfigurationModels;
 using VelvoLio.Models.DatabaseModels;
 using VelvoLio.Models.Domain.Common;
 using VelvoLio.Models.PresentationModels;

@@ -817,7 +817,7 @@ namespace VelvoLio.Controllers.Functionality
             var temperatureModels = allParameters.Where(a => a.ParamCode == 19).ToList();
             // Only the first code 63 or 35 entry is used, and it is shared by every code 97 value.
             var pressureModel = allParameters.Where(x => x.ParamCode == 63 || x.ParamCode == 35).FirstOrDefault().RawValue;
-            UnitConversionUtility.Instance.ConvertPressurePSIToBAR(pressureModel);
+            pressureModel = UnitConversionUtility.Instance.ConvertPressurePSIToBAR(pressureModel);
             // The first code 14 entry is shared by every derived value. Only code 19 values are
             // matched per device by DataIndex.
             var temperatureModel = allParameters.Where(x => x.ParamCode == 14).FirstOrDefault().RawValue;

@@ -2,7 +2,6 @@ using VelvoLio.Common;
 using VelvoLio.Controller;
 using VelvoLio.Handlers;
 using VelvoLio.Models;
-using VelvoLio.Models.Domain.Commands;
 using Xamarin.Forms;
 using System;
 using System.Collections.Generic;

@@ -5,9 +5,7 @@ using System.Linq;
 using System.Threading.Tasks;
 
 using VelvoLio.Common;
-using VelvoLio.CommonInterface.Model;
 using VelvoLio.Controller.Functionality;
-using VelvoLio.Helper;
 using VelvoLio.Models;
 using VelvoLio.Models.DatabaseModels;
 using VelvoLio.Shared.Helpers;

@@ -3,11 +3,9 @@ using System.Collections.Generic;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using VelvoLio.Models.DatabaseModels;
-using VelvoLio.Shared.ViewModels.Users;
 using VelvoLio.Models;
 using VelvoLio.Shared.ViewModels.DataManagement;
 using VelvoLio.Common;
-using VelvoLio.Common.Services.Dependency;
 
 
 
@@ -21,8 +19,8 @@ namespace VelvoLio.Shared.Pages
         {
             InitializeComponent();
 
-            // A page name outside the four handled here leaves viewModel null and BindingContext
-            // unassigned, so the bindings and Transfer button get no view model.
+            // The four page names below choose what is passed on; every other page (recorded
+            // data, templates, sites, .bin files) passes all it was given.
             if (pageName == PageNames.DownloadPage)
             {
                 // Downloads pass only the selected sites; any templateModel argument is dropped.
@@ -39,6 +37,11 @@ namespace VelvoLio.Shared.Pages
             {
                 BindingContext = viewModel = new TransferPageViewModel(pageName, FileNames);
 
+            }
+
+            if (viewModel == null)
+            {
+                BindingContext = viewModel = new TransferPageViewModel(pageName, FileNames, templateModel, selectedSites);
             }
         }
 

@@ -14,6 +14,7 @@ using Plugin.Permissions.Abstractions;
 using System;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
@@ -151,6 +152,44 @@ namespace VelvoLio
             }
 
             SetCurrentLocation();
+        }
+
+        /// <summary>
+        /// Closes the shown page of the given type name, or the tabbed page holding it as a tab.
+        /// </summary>
+        public static void StopActiveConnectionPage(string pageTypeName)
+        {
+            var navigation = ShownNavigation();
+            var page = navigation.NavigationStack.LastOrDefault(p => p.GetType().Name == pageTypeName
+                || (p is TabbedPage tabbed && tabbed.Children.Any(c => c.GetType().Name == pageTypeName)));
+            if (page == null)
+            {
+                return;
+            }
+            if (page == navigation.NavigationStack.Last())
+            {
+                navigation.PopAsync();
+            }
+            else
+            {
+                navigation.RemovePage(page);
+            }
+        }
+
+        /// <summary>
+        /// Shows the first tab of the tabbed page on top of the shown navigation, if there is one.
+        /// </summary>
+        public static void ShowTabbedPage()
+        {
+            if (ShownNavigation().NavigationStack.LastOrDefault() is TabbedPage tabbed && tabbed.Children.Any())
+            {
+                tabbed.CurrentPage = tabbed.Children[0];
+            }
+        }
+
+        private static INavigation ShownNavigation()
+        {
+            return (Current.MainPage as MasterDetailPage)?.Detail.Navigation ?? Current.MainPage.Navigation;
         }
 
         private async Task DeleteDirectoryAsync()

@@ -166,7 +166,7 @@ namespace VelvoLio.Controllers.Functionality.ExoSettings
                 var commandController = new CommonController();
                 var listOfSetMessages = GetListOfSetCommandsForDepthSensorSettings(depthSensorSettingsToSet, connectedDepthSensorInfo);
 
-                await commandController.ExecuteSetAsync(listOfSetMessages, measurementIdToEnableDevice: exoDepthSensorDeviceMeasurement);
+                await commandController.ExecuteSetAsync(listOfSetMessages, null, exoDepthSensorDeviceMeasurement);
                 return true;
             }
             catch (Exception)

@@ -18,6 +18,7 @@ namespace VelvoLio.Models.Domain.Enums
         OkQCScore = OK,
         GreatQCScore = Good,
         Error = Bad,
+        Attention = OK,
         None = Unknown
     }
 }

@@ -1,4 +1,3 @@
-using VelvoLio.Shared.Helper;
 using VelvoLio.Shared.Pages.App_Setting;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -4,13 +4,11 @@ using Xamarin.Forms.Xaml;
 
 using VelvoLio.Models;
 using VelvoLio.Models.DatabaseModels;
-using VelvoLio.SQLite;
 using VelvoLio.Shared.ViewModels;
 using VelvoLio.Shared.ViewModels.App_Setting;
 
 using Microsoft.AppCenter.Crashes;
 using VelvoLio.Controllers;
-using VelvoLio.Shared.Pages.Common;
 
 namespace VelvoLio.Shared.Pages.App_Setting
 {

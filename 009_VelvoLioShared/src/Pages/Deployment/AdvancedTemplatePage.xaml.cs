@@ -1,8 +1,3 @@
-using VelvoLio.DatabaseInterface.Templates;
-using VelvoLio.Shared.Entities;
-using VelvoLio.Shared.GlobalUtils;
-using VelvoLio.Shared.Loggers;
-using VelvoLio.Shared.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

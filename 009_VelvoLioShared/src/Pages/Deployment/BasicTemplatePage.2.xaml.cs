@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace VelvoLio.Shared.Pages.Deployment
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class BasicTemplatePage : ContentPage
     {
     }

@@ -1,7 +1,5 @@
 using VelvoLio.Common;
-using VelvoLio.Models.Calibration;
 using VelvoLio.Shared.Converters;
-using VelvoLio.Shared.ViewModel;
 using VelvoLio.Shared.Views;
 using Rg.Plugins.Popup.Extensions;
 using System;
@@ -120,7 +118,10 @@ namespace VelvoLio.Shared.Pages.Deployment
             // The page dictionary only holds "RowHeight", so every colour and font key falls
             // through to the application. The indexer throws KeyNotFoundException if the key is
             // missing there too.
-            return Application.Current.Resources[key];
+            var resource = Application.Current.Resources[key];
+            // The font keys hold OnPlatform values, which XAML would resolve for the running
+            // platform; a plain cast to string cannot.
+            return resource is OnPlatform<string> platformValue ? (string)platformValue : resource;
         }
 
         /// <summary>

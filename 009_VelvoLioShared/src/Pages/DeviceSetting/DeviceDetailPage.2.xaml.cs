@@ -3,18 +3,13 @@ using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
 using VelvoLio.Common;
 using VelvoLio.Models;
-using VelvoLio.Service;
 using VelvoLio.Shared.CustomControls;
-using VelvoLio.Shared.Helper;
-using VelvoLio.Shared.Models;
 using VelvoLio.Shared.ViewModels;
 using VelvoLio.Shared.Views;
-using VelvoLio.Localization.Lang;
 using Xamarin.Essentials;
 
 namespace VelvoLio.Shared.Pages.DeviceSetting
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DeviceDetailPage : ContentPage
 	{
         private DataTemplate CreateSelectableItemTemplate()

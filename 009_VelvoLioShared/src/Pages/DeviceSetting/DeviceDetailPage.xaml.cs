@@ -15,6 +15,8 @@ namespace VelvoLio.Shared.Pages.DeviceSetting
         public DeviceDetailPage(AddressDataParamListModel deviceSettingInfo, HardwareType deviceType)
         {
             InitializeComponent();
+            mountingTypesList.ItemTemplate = CreateSelectableItemTemplate();
+            referenceTempsList.ItemTemplate = CreateSelectableItemTemplate();
             // The view model is kept in a field because the tap handler reads and updates its last
             // checked item.
             BindingContext = vm =new DeviceDetailViewModel(deviceSettingInfo, deviceType);

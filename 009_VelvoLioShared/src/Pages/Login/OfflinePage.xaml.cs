@@ -8,23 +8,12 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using VelvoLio.Shared.Pages.Site_Management;
 using VelvoLio.CalibrationEngine;
-using VelvoLio.Resources.AppResources;
-using VelvoLio.Models.DataModels;
-using VelvoLio.Shared.Pages.Login.Components;
 using VelvoLio.Shared.Pages.ContactTALRAREL;
 using VelvoLio.Shared.Pages.App_Setting;
-using VelvoLio.Shared.Popup;
-using VelvoLio.Shared.CalibrationPopup;
-using VelvoLio.Models.EXO2;
 using VelvoLio.CalibrationInterface;
 using VelvoLio.Interface;
-using VelvoLio.Shared.Pages.Site_Management.Managements.Components;
-using VelvoLio.Shared.Pages.Login.Components.Configuration;
 using VelvoLio.Shared.Helpers;
-using VelvoLio.Shared.Pages.Site_Management.Site_Detail;
 using Rg.Plugins.Popup.Extensions;
-using VelvoLio.Shared.Pages.Site_Management.Sensor_Detail;
-using VelvoLio.Shared.Components;
 
 namespace VelvoLio.Shared.Pages.Login
 {

@@ -1,12 +1,9 @@
 using VelvoLio.Common;
 using VelvoLio.Controllers.Functionality;
-using VelvoLio.Shared.Models;
 using VelvoLio.Models.RequestModels;
 using VelvoLio.Models.ResponseModels;
 using VelvoLio.Shared.Helpers;
 using VelvoLio.Shared.Pages.Login;
-using VelvoLio.Shared.SettingsPages;
-using VelvoLio.Shared.ViewModels.Alarms;
 using VelvoLio.Shared.ViewModels.DataModels;
 using VelvoLio.Shared.ViewModels.Menu;
 using System;

@@ -2,7 +2,6 @@ using VelvoLio.CalibrationInterface;
 using VelvoLio.Common;
 using VelvoLio.Controllers.Functionality;
 using VelvoLio.Models.DatabaseModels;
-using VelvoLio.Shared.ViewModels.BaseViewModel;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

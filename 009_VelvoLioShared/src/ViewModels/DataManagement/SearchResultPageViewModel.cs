@@ -1,6 +1,5 @@
 using VelvoLio.Common;
 using VelvoLio.Controllers.Functionality;
-using VelvoLio.Controllers.Services.BaseService;
 using VelvoLio.Interface;
 using VelvoLio.Interfaces;
 using VelvoLio.Models;

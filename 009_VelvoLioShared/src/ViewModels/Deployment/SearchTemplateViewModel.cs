@@ -1,6 +1,5 @@
 using System.Collections.ObjectModel;
 using VelvoLio.Controller.Functionality;
-using VelvoLio.Controllers.Services;
 using VelvoLio.Models;
 
 namespace VelvoLio.Shared.ViewModels.Deployment

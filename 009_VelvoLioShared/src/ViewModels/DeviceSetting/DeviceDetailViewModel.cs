@@ -74,6 +74,7 @@ namespace VelvoLio.Shared.ViewModels.DeviceSetting
         private string _qcScoreValue4;
 
 
+        private AddressDataParamListModel DeviceSettingInfo { get; set; }
         private ExoGoSettingsController ExoGoSettingsController { get; set; }
         private ExoGoSettings ExogoSettings { get; set; }
 

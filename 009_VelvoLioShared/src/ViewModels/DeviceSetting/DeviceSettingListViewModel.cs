@@ -14,6 +14,8 @@ namespace VelvoLio.Shared.ViewModels.DeviceSetting
 {
     public partial class DeviceSettingListViewModel : VMBase
     {
+        private ObservableCollection<AddressDataParamListModel> _deviceCollections;
+
         public ObservableCollection<AddressDataParamListModel> DeviceCollections
         {
             get => _deviceCollections;
@@ -103,6 +105,24 @@ namespace VelvoLio.Shared.ViewModels.DeviceSetting
                                 await PushPage(new DeviceDetailPage(deviceSettingInfo, deviceType));
                                 break;
                             case HardwareType.Shifter:
+                                await PushPage(new DeviceDetailPage(deviceSettingInfo, deviceType));
+                                break;
+                            // The kinds whose settings DeviceDetailViewModel loads and saves.
+                            case HardwareType.Exo:
+                            case HardwareType.Sonde1:
+                            case HardwareType.Sonde2:
+                            case HardwareType.Sonde3:
+                            case HardwareType.Sonde4:
+                            case HardwareType.Depth_Std:
+                            case HardwareType.Depth_400:
+                            case HardwareType.Depth_200:
+                            case HardwareType.Depth_100:
+                            case HardwareType.Conductivity_CT:
+                            case HardwareType.Conductivity_CTAODepth:
+                            case HardwareType.Conductivity_ODO:
+                            case HardwareType.Conductivity_Wiped:
+                            case HardwareType.DOO:
+                            case HardwareType.ODO:
                                 await PushPage(new DeviceDetailPage(deviceSettingInfo, deviceType));
                                 break;
                         }

@@ -7,10 +7,8 @@ using VelvoLio.Shared.Helpers;
 using VelvoLio.Shared.ViewModels.DataModels;
 using Xamarin.Essentials;
 using VelvoLio.Models.Domain.Enums;
-using VelvoLio.Shared.ViewModels.CalibrationScreen;
 using VelvoLio.Localization;
 using VelvoLio.Controllers.Functionality;
-using VelvoLio.Controllers.Domain;
 
 namespace VelvoLio.Shared.ViewModels.Menu
 {

@@ -1,8 +1,5 @@
 using VelvoLio.CalibrationInterface;
-using VelvoLio.CalibrationInterface.CalibrationResultModels.ResultModels;
-using VelvoLio.CalibrationInterface.CalibrationResultModels.StatusResultModels;
 using VelvoLio.Common;
-using VelvoLio.Controllers.Domain;
 using VelvoLio.Controllers.Functionality;
 using VelvoLio.Interface;
 using VelvoLio.Localization;
@@ -11,7 +8,6 @@ using VelvoLio.Models.Menu;
 using VelvoLio.Models.Domain.Enums;
 using VelvoLio.Models.ResponseModels;
 using VelvoLio.Shared.Helpers;
-using VelvoLio.Shared.ViewModels.CalibrationScreen;
 using VelvoLio.Shared.ViewModels.DataModels;
 using System;
 using System.Collections.Generic;

@@ -10,7 +10,6 @@ using VelvoLio.Controller;
 using VelvoLio.Controllers;
 using VelvoLio.Controllers.Functionality;
 using VelvoLio.Models;
-using VelvoLio.Models.BaseModels;
 using VelvoLio.Models.Domain;
 using VelvoLio.Models.Domain.Enums;
 using VelvoLio.Models.RequestModels;
@@ -27,6 +26,7 @@ namespace VelvoLio.Shared.ViewModels.Misc
         /// </summary>
         public ICommand RefreshCommand { get; set; }
 
+        private Color instrumentQCCOlor;
         public Color InstrumentQCCOlor
         {
             get => instrumentQCCOlor;
@@ -37,9 +37,11 @@ namespace VelvoLio.Shared.ViewModels.Misc
             }
         }
 
+        private AddressDataParamListModel SelectedSensor;
         string sensorSerial;
         string lastCalibration;
 
+        private List<AddressDataParamListModel> instrumentAndSensors;
         /// <summary>
         /// A new list is assigned on every rebuild, so the binding raises a change even when the
         /// items are the same.

@@ -20,6 +20,8 @@ namespace VelvoLio.Shared.ViewModels.Misc
         private string lastCalibration;
         private bool isProgressVisible;
         private QCValue qcValue;
+        private AddressDataParamListModel sensor;
+        private Color qcColor;
         event EventHandler sensorQCDataCodeHandler;
         event EventHandler lastcalibrationDateHandler;
 

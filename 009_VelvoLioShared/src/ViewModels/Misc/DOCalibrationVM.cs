@@ -2,17 +2,14 @@ using VelvoLio.Common;
 using VelvoLio.Controller;
 using VelvoLio.Controllers.Functionality;
 using VelvoLio.Models;
-using VelvoLio.Models.Domain.Constants;
 using VelvoLio.Models.Domain.Enums;
 using VelvoLio.Models.ResponseModels;
-using VelvoLio.Models.UiModels;
 using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Forms;
-using ParamCode = VelvoLio.Models.Domain.Constants.ParamCode;
 
 namespace VelvoLio.Shared.ViewModels.Misc
 {
@@ -22,6 +19,8 @@ namespace VelvoLio.Shared.ViewModels.Misc
         private int sensorPort;
         private bool isFactoryResetEnabled;
         private string lastCalibration;
+        private AddressDataParamListModel sensor;
+        private Color qcColor;
 
         public DOCalibrationVM(AddressDataParamListModel selectedSensor)
         {

@@ -10,6 +10,7 @@ using VelvoLio.Models.ResponseModels;
 using VelvoLio.Controllers.Functionality;
 using VelvoLio.Controllers;
 using Xamarin.Forms;
+using QCScore = VelvoLio.Models.Domain.Enums.QCValue;
 
 namespace VelvoLio.Shared.ViewModels.Misc
 {
@@ -22,6 +23,9 @@ namespace VelvoLio.Shared.ViewModels.Misc
         private const string UnstableMessage = "Sensor is unstable";
 
         bool isProgressVisible;
+        AddressDataParamListModel sensor;
+        Color stabilityColor1;
+        Color stabilityColor2;
         string preCalibValueText;
         string postCalibValueText;
 

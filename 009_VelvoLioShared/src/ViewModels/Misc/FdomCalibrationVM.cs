@@ -1,17 +1,10 @@
-using VelvoLio.CalibrationInterface.Connection;
 using VelvoLio.Common;
 using VelvoLio.Controllers;
 using VelvoLio.Controllers.Functionality;
-using VelvoLio.Interface.CommandResponses;
-using VelvoLio.Interface.FileGenerators;
 using VelvoLio.Localization;
 using VelvoLio.Models;
 using VelvoLio.Models.Domain.Enums;
-using VelvoLio.Models.FileDownloadData;
 using VelvoLio.Models.ResponseModels;
-using VelvoLio.Shared.Presentation.CommonPopups;
-using VelvoLio.Shared.ViewModels.Base;
-using VelvoLio.Shared.Views.CalibrationPages;
 using MvvmHelpers;
 using Rg.Plugins.Popup.Services;
 using System;
@@ -51,6 +44,7 @@ namespace VelvoLio.Shared.ViewModels.Misc
         private event EventHandler sensorQCDataCodeHandlerQSU;
         private event EventHandler lastcalibrationDateHandler;
         private event EventHandler lastcalibrationDateHandlerQSU;
+        private Color finalQcColor;
         public Color FinalQCColor
         {
             get
@@ -193,6 +187,7 @@ namespace VelvoLio.Shared.ViewModels.Misc
                 OnPropertyChanged("FactoryResetEnabled");
             }
         }
+        private Color qcColorSummary;
         public Color QCColorSummary
         {
             get
@@ -207,6 +202,7 @@ namespace VelvoLio.Shared.ViewModels.Misc
             }
         }
 
+        private Color qcColor;
         public Color QCColor
         {
             get
@@ -268,6 +264,7 @@ namespace VelvoLio.Shared.ViewModels.Misc
                 OnPropertyChanged("FactoryResetEnabledQSU");
             }
         }
+        private Color qcColorQSU;
         public Color QCColorQSU
         {
             get

@@ -12,7 +12,6 @@ using VelvoLio.Interfaces;
 using VelvoLio.Models;
 using VelvoLio.Models.ResponseModels;
 using Xamarin.Forms;
-using static VelvoLio.Models.Enums;
 
 namespace VelvoLio.Shared.ViewModels.Misc
 {
@@ -288,6 +287,7 @@ namespace VelvoLio.Shared.ViewModels.Misc
             get => temperature2;
         }
 
+        private Color stabilityColor1;
         public Color StabilityColor1
         {
             set
@@ -298,6 +298,7 @@ namespace VelvoLio.Shared.ViewModels.Misc
             get => stabilityColor1;
         }
 
+        private Color stabilityColor2;
         public Color StabilityColor2
         {
             set

@@ -772,6 +772,7 @@ namespace VelvoLio.Shared.ViewModels.Misc
             }
         }
 
+        private Color stabilityColor1;
         public Color StabilityColor1
         {
             get { return stabilityColor1; }
@@ -782,6 +783,7 @@ namespace VelvoLio.Shared.ViewModels.Misc
             }
         }
 
+        private Color stabilityColor2;
         public Color StabilityColor2
         {
             get { return stabilityColor2; }
@@ -792,6 +794,7 @@ namespace VelvoLio.Shared.ViewModels.Misc
             }
         }
 
+        private Color stabilityColor3;
         public Color StabilityColor3
         {
             get { return stabilityColor3; }

@@ -11,7 +11,6 @@ using VelvoLio.Interface;
 using VelvoLio.Localization;
 using VelvoLio.Models.DatabaseModels;
 using VelvoLio.Shared.Helpers;
-using VelvoLio.Shared.Pages.Calibration.Functionality;
 using VelvoLio.Shared.Pages.Site_Management;
 using Plugin.Media;
 using Plugin.Media.Abstractions;

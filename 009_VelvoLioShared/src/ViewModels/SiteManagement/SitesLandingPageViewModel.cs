@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Input;
 using VelvoLio.Controllers.Database;
-using VelvoLio.Controllers.Enums;
 using VelvoLio.Controllers.Functionality;
 using VelvoLio.Localization.Resx;
 using VelvoLio.Models.DatabaseModels;

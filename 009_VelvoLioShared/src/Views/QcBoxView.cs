@@ -1,0 +1,40 @@
+using VelvoLio.Models.Domain.Enums;
+using Xamarin.Forms;
+
+namespace VelvoLio.Shared.Views
+{
+    /// <summary>
+    /// Strip coloured by a QC score: red for Bad, orange for OK, green for Good, none otherwise.
+    /// </summary>
+    public class QcBoxView : BoxView
+    {
+        public static readonly BindableProperty QCScoreProperty = BindableProperty.Create(nameof(QCScore), typeof(QCValue), typeof(QcBoxView), QCValue.Unknown,
+            propertyChanged: (b, o, n) => ((QcBoxView)b).Color = GetColor((QCValue)n));
+
+        public QcBoxView()
+        {
+            Color = GetColor(QCScore);
+        }
+
+        public QCValue QCScore
+        {
+            get => (QCValue)GetValue(QCScoreProperty);
+            set => SetValue(QCScoreProperty, value);
+        }
+
+        private static Color GetColor(QCValue score)
+        {
+            switch (score)
+            {
+                case QCValue.Bad:
+                    return Color.Red;
+                case QCValue.OK:
+                    return Color.Orange;
+                case QCValue.Good:
+                    return Color.Green;
+                default:
+                    return Color.Transparent;
+            }
+        }
+    }
+}
