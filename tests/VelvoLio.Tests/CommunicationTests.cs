@@ -132,6 +132,57 @@ namespace VelvoLio.Tests
             }
         }
 
+        [Fact]
+        public async Task TheScanListsTheSondeAndItsNetworkAndReadingsComeBack()
+        {
+            DeviceListModel found = null;
+            CommunicationController.Instance.GetAllTALRARELDevices((sender, e) => found = (DeviceListModel)e);
+            Assert.True(Looper.RunUntil(() => found != null, TimeSpan.FromSeconds(5)));
+            Assert.Equal("talrarel Sonde 19A054320", Assert.Single(found.DeviceNameList).DeviceName);
+
+            var executor = new CommandExecutor(CommunicationController.Instance);
+            var root = new CommandInfo { Variable = 1, DeviceMeasurement = new byte[] { 0, 0 }, DestinationAddress = new byte[4], Data = new List<byte>() };
+            Assert.Contains((List<AllDeviceInfoModel>)(await executor.ExecuteGetAsync(root)).Response, info => info.SerialNumber == sonde.Modules[0].Serial);
+            var network = (List<AddressDataParamListModel>)(await executor.ExecuteGetAsync(new CommandInfo { Variable = 43, DeviceMeasurement = new byte[] { 0, 0 }, DestinationAddress = new byte[4], Data = new List<byte>(), RepsonseWaitingTime = 600 })).Response;
+            Assert.Equal(sonde.Modules.Select(module => module.Address), network.Select(device => device.Address));
+            Assert.Equal(sonde.Modules.SelectMany(module => module.Codes), network.SelectMany(device => device.ListCode.Select(code => (int)code)));
+            var readings = (AddressDataListModel)(await executor.ExecuteGetAsync(new CommandInfo { Variable = 44, DeviceMeasurement = new byte[] { 0, 0 }, DestinationAddress = new byte[4], Data = new List<byte>() })).Response;
+            Assert.Equal(18, readings.ListData.Count);
+            // The barometer (code 16) comes first, near 760 mmHg.
+            Assert.InRange(readings.ListData[0], 750f, 770f);
+        }
+
+        [Fact]
+        public async Task ASettingWrittenReadsBack()
+        {
+            var executor = new CommandExecutor(CommunicationController.Instance);
+            var id = System.Text.Encoding.BigEndianUnicode.GetBytes("Lake1").ToList();
+            await executor.ExecuteSetAsync(new List<ICommandInfo> { new CommandInfo { Variable = 253, DeviceMeasurement = new byte[] { 0, 1 }, DestinationAddress = sonde.Modules[0].Address, Data = id } });
+
+            Assert.Equal("Lake1", sonde.SondeId);
+            var reply = await executor.ExecuteGetAsync(new CommandInfo { Variable = 253, DeviceMeasurement = new byte[] { 0, 1 }, DestinationAddress = sonde.Modules[0].Address, Data = new List<byte>() });
+            Assert.Equal("Lake1", reply.Response);
+        }
+
+        [Fact]
+        public void BluetoothTurnedOffWhileConnectedSendsDeviceInterrupted()
+        {
+            var names = new List<string>();
+            MessagingCenter.Subscribe<string>(this, MessengerKeys.DEVICE_INTERRUPTED, name => names.Add(name));
+            try
+            {
+                Android.Bluetooth.BluetoothAdapter.DefaultAdapter.Disable();
+                Assert.True(Looper.RunUntil(() => names.Count > 0, TimeSpan.FromSeconds(5)));
+                Assert.Equal(CommunicationStatus.Interrupted, CommunicationController.Instance.CurrentCommunicationStatus);
+            }
+            finally
+            {
+                MessagingCenter.Unsubscribe<string>(this, MessengerKeys.DEVICE_INTERRUPTED);
+                Android.Bluetooth.BluetoothAdapter.DefaultAdapter.Enable();
+                Looper.RunFor(TimeSpan.FromMilliseconds(100));
+            }
+        }
+
         private static ICommandInfo QcScore(Module module, byte measurement)
         {
             return new CommandInfo { Variable = 20, DeviceMeasurement = new byte[] { 0, measurement }, DestinationAddress = module.Address, Data = new List<byte>() };

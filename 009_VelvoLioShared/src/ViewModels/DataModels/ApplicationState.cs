@@ -102,12 +102,13 @@ namespace VelvoLio.Shared.ViewModels.DataModels
         }
 
         /// <summary>
-        /// The worst score of the devices that have one (Bad before OK before Good); Unknown when
-        /// none has.
+        /// The worst score (Bad before OK before Good) of the devices whose parameters were
+        /// scored; Unknown when none was.
         /// </summary>
         public QCValue GetQcForDevices()
         {
             var scores = (DeviceNetwork ?? new List<AddressDataParamListModel>())
+                .Where(device => device.ParametersQcValues.Any())
                 .Select(device => device.QcScore)
                 .Where(score => score == QCValue.Bad || score == QCValue.OK || score == QCValue.Good)
                 .ToList();

@@ -1,0 +1,180 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Rg.Plugins.Popup.Services;
+using StandInSonde;
+using VelvoLio.Controller;
+using VelvoLio.Controllers.Database;
+using VelvoLio.Controllers.Functionality;
+using VelvoLio.Droid;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+
+namespace VelvoLio.Tests
+{
+    /// <summary>
+    /// Starts the app the way the launcher does (settings, home folder, sonde in range, MainActivity) and runs its
+    /// main loop on the test's thread. One app runs at a time: a start ends the app before it, as Android ends a
+    /// process, and each start gets fresh folders unless it keeps those of an earlier start.
+    /// </summary>
+    public sealed class AppDriver
+    {
+        private static readonly Func<string, string, string, string, bool> DefaultAlertAnswer = StandInHost.AlertAnswer;
+        private static readonly Func<string, string, string, string[], string> DefaultActionSheetAnswer = StandInHost.ActionSheetAnswer;
+        private static AppDriver running;
+
+        private readonly List<string> printed = new List<string>();
+
+        private AppDriver(string folder)
+        {
+            Folder = folder;
+        }
+
+        /// <summary>The folder of this start, holding Storage and AppData.</summary>
+        public string Folder { get; }
+
+        /// <summary>The device's storage root (VELVOLIO_STORAGE).</summary>
+        public string Storage => Path.Combine(Folder, "storage");
+
+        /// <summary>The app's data folder (VELVOLIO_APP_DATA, and HOME: the database is in AppData/Documents).</summary>
+        public string AppData => Path.Combine(Folder, "data");
+
+        /// <summary>The stand-in sonde in range, or null.</summary>
+        public Sonde Sonde { get; private set; }
+
+        /// <summary>The lines printed since this start (pages, navigation, toasts, alerts, ...).</summary>
+        public IReadOnlyList<string> Printed
+        {
+            get
+            {
+                lock (printed)
+                {
+                    return printed.ToArray();
+                }
+            }
+        }
+
+        /// <summary>The user's answer to alerts (title, message, accept, cancel): true taps accept. Default: accept.</summary>
+        public Func<string, string, string, string, bool> AlertAnswer
+        {
+            get => StandInHost.AlertAnswer;
+            set => StandInHost.AlertAnswer = value;
+        }
+
+        /// <summary>The button tapped in action sheets (title, cancel, destruction, buttons). Default: the first button.</summary>
+        public Func<string, string, string, string[], string> ActionSheetAnswer
+        {
+            get => StandInHost.ActionSheetAnswer;
+            set => StandInHost.ActionSheetAnswer = value;
+        }
+
+        /// <summary>The page the user sees: the top popup, else the top modal page, else the main page; a
+        /// navigation, flyout (master-detail) or tabbed page is looked through to the page it shows.</summary>
+        public Page CurrentPage
+        {
+            get
+            {
+                var popups = PopupNavigation.Instance.PopupStack;
+                if (popups.Count > 0)
+                {
+                    return popups[popups.Count - 1];
+                }
+                var main = Application.Current?.MainPage;
+                var modals = main?.Navigation.ModalStack;
+                return Shown(modals != null && modals.Count > 0 ? modals[modals.Count - 1] : main);
+            }
+        }
+
+        /// <summary>Starts the app. keepFolders: a later start on the same device, in the folders (storage, data,
+        /// database) of the start before; else fresh folders, and those of the start before are deleted. The sonde
+        /// is a new one (in its first state) each start. The other settings (VELVOLIO_LOCATION, ...) start unset.</summary>
+        public static AppDriver Start(bool keepFolders = false, bool sondeInRange = true)
+        {
+            var previous = running;
+            previous?.End();
+            var driver = new AppDriver(keepFolders && previous != null ? previous.Folder : Directory.CreateTempSubdirectory("velvolio-").FullName);
+            if (previous != null && !keepFolders)
+            {
+                try
+                {
+                    Directory.Delete(previous.Folder, true);
+                }
+                catch (IOException)
+                {
+                    // A file the ended app was still writing; the folder stays in the temp folder.
+                }
+            }
+            foreach (var name in new[] { "VELVOLIO_ALERT_ANSWER", "VELVOLIO_ACTION_SHEET", "VELVOLIO_LOCATION", "VELVOLIO_PHOTO", "VELVOLIO_BATTERY" })
+            {
+                Environment.SetEnvironmentVariable(name, null);
+            }
+            Environment.SetEnvironmentVariable("VELVOLIO_STORAGE", driver.Storage);
+            Environment.SetEnvironmentVariable("VELVOLIO_APP_DATA", driver.AppData);
+            Directory.CreateDirectory(Path.Combine(driver.AppData, "Documents"));
+            Environment.SetEnvironmentVariable("HOME", driver.AppData);
+            StandInHost.AlertAnswer = DefaultAlertAnswer;
+            StandInHost.ActionSheetAnswer = DefaultActionSheetAnswer;
+            StandInHost.Printed += driver.OnPrinted;
+            driver.Sonde = sondeInRange ? Sonde.PutInRange() : null;
+            running = driver;
+            Android.App.Activity.Launch<MainActivity>();
+            return driver;
+        }
+
+        /// <summary>Runs the main loop until done() or the timeout; returns done().</summary>
+        public bool RunUntil(Func<bool> done, double timeoutSeconds = 10)
+        {
+            return Android.OS.Looper.RunUntil(done, TimeSpan.FromSeconds(timeoutSeconds));
+        }
+
+        public void RunFor(double seconds)
+        {
+            Android.OS.Looper.RunFor(TimeSpan.FromSeconds(seconds));
+        }
+
+        private static Page Shown(Page page)
+        {
+            switch (page)
+            {
+                case NavigationPage navigation:
+                    return Shown(navigation.CurrentPage);
+                case FlyoutPage flyout:
+                    return Shown(flyout.Detail);
+                case MultiPage<Page> tabs:
+                    return Shown(tabs.CurrentPage);
+                default:
+                    return page;
+            }
+        }
+
+        private void OnPrinted(string line)
+        {
+            lock (printed)
+            {
+                printed.Add(line);
+            }
+        }
+
+        /// <summary>What ending the app's process would undo, through the app's own code where it has a way: the
+        /// link is closed, popups close, the sonde leaves. The database connection has no such way (the next
+        /// start must open the database of its own folders), so it is dropped by resetting the singleton.</summary>
+        private void End()
+        {
+            StandInHost.Printed -= OnPrinted;
+            bool ended = false;
+            Device.BeginInvokeOnMainThread(async () =>
+            {
+                CommunicationController.Instance.DisconnectDevice();
+                while (PopupNavigation.Instance.PopupStack.Count > 0)
+                {
+                    await PopupNavigation.Instance.PopAsync();
+                }
+                ended = true;
+            });
+            RunUntil(() => ended);
+            Sonde?.GoOutOfRange();
+            DBController.Instance.Dispose();
+            typeof(DatabaseController).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+        }
+    }
+}
