@@ -1,12 +1,20 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using Rg.Plugins.Popup.Services;
 using StandInSonde;
 using VelvoLio.Controller;
 using VelvoLio.Controllers.Database;
 using VelvoLio.Controllers.Functionality;
 using VelvoLio.Droid;
+using VelvoLio.Models;
+using VelvoLio.Models.Menu;
+using VelvoLio.Shared;
+using VelvoLio.Shared.Pages.Login;
+using VelvoLio.Shared.Pages.Menu;
+using VelvoLio.Shared.ViewModels.Login;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
@@ -119,6 +127,49 @@ namespace VelvoLio.Tests
             running = driver;
             Android.App.Activity.Launch<MainActivity>();
             return driver;
+        }
+
+        /// <summary>A later start (the first one signed up nobody), then the user taps the sonde that the scan lists
+        /// and the app connects and shows the live data dashboard.</summary>
+        public static AppDriver StartConnected()
+        {
+            var first = Start();
+            first.RunUntil(() => first.CurrentPage is SignUpPage);
+            var app = Start(keepFolders: true);
+            var devices = () => ((app.CurrentPage as BluetoothConnectionPage)?.BindingContext as BluetoothConnectionPageViewModel)?.ListDeviceName;
+            if (!app.RunUntil(() => devices()?.Count > 0))
+            {
+                throw new InvalidOperationException("The scan listed no sonde:\n" + string.Join("\n", app.Printed));
+            }
+            app.Invoke(app.CurrentPage, "lvDevices_ItemTapped", null, new ItemTappedEventArgs(null, devices()[0], 0));
+            if (!app.RunUntil(() => app.CurrentPage is LiveDataCollapsedStatus, 20))
+            {
+                throw new InvalidOperationException("The app did not connect:\n" + string.Join("\n", app.Printed));
+            }
+            return app;
+        }
+
+        /// <summary>Calls a method by name, as the XAML or the platform would (e.g. a code-behind event handler).</summary>
+        public object Invoke(object target, string method, params object[] arguments)
+        {
+            var found = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                .Single(m => m.Name == method && m.GetParameters().Length == arguments.Length);
+            return found.Invoke(target, arguments);
+        }
+
+        /// <summary>The user taps a header of the side menu, or a sub-item under it.</summary>
+        public void TapMenu(string header, string subItem = null)
+        {
+            var menu = (MasterPage)((MasterDetailPage)Application.Current.MainPage).Master;
+            var headerItem = ((Shared.ViewModels.Menu.MasterPageViewModel)menu.BindingContext).MenuItems.Single(item => item.Title == header);
+            if (subItem == null)
+            {
+                Invoke(menu, "Header_Tapped", new StackLayout { BindingContext = headerItem }, EventArgs.Empty);
+            }
+            else
+            {
+                Invoke(menu, "SubMenu_Tapped", new Label { BindingContext = headerItem.SubMenuItems.Single(item => item.Title == subItem) }, EventArgs.Empty);
+            }
         }
 
         /// <summary>Runs the main loop until done() or the timeout; returns done().</summary>
