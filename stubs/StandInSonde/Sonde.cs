@@ -34,12 +34,13 @@ namespace StandInSonde
         private readonly Dictionary<string, float> appliedStandards = new Dictionary<string, float>();
         private readonly byte[] loggedFile;
         private readonly string loggedFileName;
+        private readonly Module root;
         private long clockOffset;
         private byte sample;
 
-        private Sonde()
+        private Sonde(bool withAdapter)
         {
-            Modules = new List<Module>
+            var modules = new List<Module>
             {
                 new Module("Sonde", 0x1190D430, 0, 5, 2, 16, 41),
                 new Module("Conductivity/Temperature", 0x2190D431, 1, 3, 1, 14, 18, 19),
@@ -50,6 +51,7 @@ namespace StandInSonde
                 new Module("Depth", 0x7190D436, 12, 7, 3, 35, 36),
                 new Module("Wiper", 0x8190D437, 7, 8, 1, 39)
             };
+            Modules = modules;
             Module sonde = Modules[0], cond = Modules[1], odo = Modules[2], turbidity = Modules[3], fdom = Modules[4], depth = Modules[6];
             Set(sonde, 1, 244, Floats(87f));
             Set(sonde, 1, 246, Floats(76.54f));
@@ -85,6 +87,17 @@ namespace StandInSonde
             }
             loggedFile = LoggedFile.Build(Modules, code => Nominal[code], SondeId);
             loggedFileName = "EXO_" + sonde.Serial + "_241213_100000.bin";
+            root = sonde;
+            if (withAdapter)
+            {
+                // An EXO GO handheld adapter at the end of the link (the root), last in variable 43, with no parameters.
+                modules.Add(root = new Module("EXO GO", 0x9190D438, 0, 17, 1));
+                registers[Key(root, 0xFF, 1, 224)] = Be(Now(), 4);
+                registers[Key(root, 0xFF, 1, 234)] = new byte[] { 1 };
+                registers[Key(root, 0xFF, 1, 252)] = new byte[] { 30 };
+                registers[Key(root, 0xFF, 1, 255)] = Encoding.BigEndianUnicode.GetBytes("GO-1");
+                registers[Key(root, 0xFF, 1, 246)] = Floats(91f);
+            }
             Device = new BluetoothDevice("talrarel%20Sonde%20" + sonde.Serial, "00:A0:96:19:D4:30", Bond.Bonded, () => new SondeLink(this));
         }
 
@@ -103,10 +116,11 @@ namespace StandInSonde
         /// <summary>How many times a wiper start (variable 201) was received.</summary>
         public int WiperStarts { get; private set; }
 
-        /// <summary>A new sonde (in its first state) put in range of the stand-in Bluetooth adapter.</summary>
-        public static Sonde PutInRange()
+        /// <summary>A new sonde (in its first state) put in range of the stand-in Bluetooth adapter; withAdapter: reached
+        /// through an EXO GO handheld adapter.</summary>
+        public static Sonde PutInRange(bool withAdapter = false)
         {
-            var sonde = new Sonde();
+            var sonde = new Sonde(withAdapter);
             BluetoothAdapter.AddDeviceInRange(sonde.Device);
             return sonde;
         }
@@ -152,14 +166,14 @@ namespace StandInSonde
             }
         }
 
-        /// <summary>The addressed module; for address 0 (the root), the module measuring code X of {0,X}, else the one
-        /// holding the variable, else the sonde.</summary>
+        /// <summary>The addressed module; for address 0, the module measuring code X of {0,X}, else the one holding the
+        /// variable, else the root (the adapter if there is one, else the sonde).</summary>
         private Module Route(uint destination, int device, int measurement, int variable)
         {
             return Modules.FirstOrDefault(m => m.Id == destination)
                 ?? Modules.FirstOrDefault(m => device == 0 && m.Codes.Contains(measurement))
                 ?? Modules.FirstOrDefault(m => registers.ContainsKey(Key(m, device, measurement, variable)))
-                ?? Modules[0];
+                ?? root;
         }
 
         private byte[] Read(Module module, int device, int measurement, int variable, byte[] data)

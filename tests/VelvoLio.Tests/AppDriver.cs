@@ -95,8 +95,9 @@ namespace VelvoLio.Tests
 
         /// <summary>Starts the app. keepFolders: a later start on the same device, in the folders (storage, data,
         /// database) of the start before; else fresh folders, and those of the start before are deleted. The sonde
-        /// is a new one (in its first state) each start. The other settings (VELVOLIO_LOCATION, ...) start unset.</summary>
-        public static AppDriver Start(bool keepFolders = false, bool sondeInRange = true)
+        /// is a new one (in its first state) each start, reached through an EXO GO adapter if withAdapter. The other
+        /// settings (VELVOLIO_LOCATION, ...) start unset.</summary>
+        public static AppDriver Start(bool keepFolders = false, bool sondeInRange = true, bool withAdapter = false)
         {
             var previous = running;
             previous?.End();
@@ -123,7 +124,7 @@ namespace VelvoLio.Tests
             StandInHost.AlertAnswer = DefaultAlertAnswer;
             StandInHost.ActionSheetAnswer = DefaultActionSheetAnswer;
             StandInHost.Printed += driver.OnPrinted;
-            driver.Sonde = sondeInRange ? Sonde.PutInRange() : null;
+            driver.Sonde = sondeInRange ? Sonde.PutInRange(withAdapter) : null;
             running = driver;
             Android.App.Activity.Launch<MainActivity>();
             return driver;
@@ -131,11 +132,11 @@ namespace VelvoLio.Tests
 
         /// <summary>A later start (the first one signed up nobody), then the user taps the sonde that the scan lists
         /// and the app connects and shows the live data dashboard.</summary>
-        public static AppDriver StartConnected()
+        public static AppDriver StartConnected(bool withAdapter = false)
         {
             var first = Start();
             first.RunUntil(() => first.CurrentPage is SignUpPage);
-            var app = Start(keepFolders: true);
+            var app = Start(keepFolders: true, withAdapter: withAdapter);
             var devices = () => ((app.CurrentPage as BluetoothConnectionPage)?.BindingContext as BluetoothConnectionPageViewModel)?.ListDeviceName;
             if (!app.RunUntil(() => devices()?.Count > 0))
             {

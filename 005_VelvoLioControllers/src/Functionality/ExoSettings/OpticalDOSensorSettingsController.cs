@@ -82,12 +82,12 @@ namespace VelvoLio.Controllers.Functionality.ExoSettings
             string lvechs_characterRef = "_ABCDEFGHJKLM";
             // Reads back the K5 layout: hex digit 0 is an index into the reference string, hex
             // digits 1-2 are the model, and hex digits 3-7 are the serial. K5 must be at least 8
-            // characters long, otherwise Substring throws. The decimal parts are written without
-            // zero padding, so "10C00159" gives "12A345".
+            // characters long, otherwise Substring throws. The decimal parts are zero-padded to the
+            // 9-character layout GetK5ValueFromDOCapSerialNumber reads, so "10C00159" gives "12A000345".
             int lvint_characterCapHex = int.Parse(K5.Substring(0, 1), System.Globalization.NumberStyles.HexNumber);
             int lvint_modelNumberHex = int.Parse(K5.Substring(1, 2), System.Globalization.NumberStyles.HexNumber);
             int lvint_modelserialnumberHex = int.Parse(K5.Substring(3, 5), System.Globalization.NumberStyles.HexNumber);
-            return lvint_modelNumberHex + lvechs_characterRef.Substring(lvint_characterCapHex, 1) + lvint_modelserialnumberHex;
+            return lvint_modelNumberHex.ToString("D2") + lvechs_characterRef.Substring(lvint_characterCapHex, 1) + lvint_modelserialnumberHex.ToString("D6");
         }
 
         ///<summary>

@@ -62,7 +62,7 @@ namespace VelvoLio.Controllers.Functionality.ExoSettings
                                     sondeSettings.SondeAveragingMode = AveragingMode.Noisy;
                                     break;
                                 case "2":
-                                    sondeSettings.SondeAveragingMode = AveragingMode.Custom;
+                                    sondeSettings.SondeAveragingMode = AveragingMode.Rapid;
                                     break;
                                 case "3":
                                     sondeSettings.SondeAveragingMode = AveragingMode.Quiet;
