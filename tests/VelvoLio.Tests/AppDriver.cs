@@ -154,7 +154,22 @@ namespace VelvoLio.Tests
         {
             var found = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
                 .Single(m => m.Name == method && m.GetParameters().Length == arguments.Length);
-            return found.Invoke(target, arguments);
+            object result = null;
+            OnMainThread(() => result = found.Invoke(target, arguments));
+            return result;
+        }
+
+        /// <summary>Runs the action on the main thread, as the platform runs a tap's handler or command, so what
+        /// it awaits comes back to the main thread; returns when the action has returned.</summary>
+        public void OnMainThread(Action action)
+        {
+            bool done = false;
+            Device.BeginInvokeOnMainThread(() =>
+            {
+                action();
+                done = true;
+            });
+            RunUntil(() => done);
         }
 
         /// <summary>The user taps a header of the side menu, or a sub-item under it.</summary>

@@ -54,13 +54,14 @@ namespace VelvoLio.Shared.Views
         }
 
         /// <summary>
-        /// Adds a line showing the named text property, prefixed by a caption when one is given.
+        /// Adds a line showing the named text property (through the converter when one is given),
+        /// prefixed by a caption when one is given.
         /// </summary>
-        protected Label AddLine(string propertyName, string caption = null)
+        protected Label AddLine(string propertyName, string caption = null, IValueConverter converter = null)
         {
             var label = new Label();
             label.SetDynamicResource(StyleProperty, "BaseLabelStyle");
-            label.SetBinding(Label.TextProperty, new Binding(propertyName, source: this, stringFormat: caption == null ? null : caption + ": {0}"));
+            label.SetBinding(Label.TextProperty, new Binding(propertyName, converter: converter, source: this, stringFormat: caption == null ? null : caption + ": {0}"));
             Lines.Children.Add(label);
             return label;
         }

@@ -1,9 +1,10 @@
+using VelvoLio.Shared.Converters;
 using Xamarin.Forms;
 
 namespace VelvoLio.Shared.Views
 {
     /// <summary>
-    /// Cell of a site: picture, name, location and creation date.
+    /// Cell of a site: picture, name, distance from here and creation date.
     /// </summary>
     public class SiteManagementCellView : SelectableCellView
     {
@@ -18,7 +19,7 @@ namespace VelvoLio.Shared.Views
             picture.SetBinding(Image.SourceProperty, new Binding(nameof(SitePicture), source: this));
             ((StackLayout)Content).Children.Insert(0, picture);
             AddLine(nameof(SiteName));
-            AddLine(nameof(SiteLocation), "Location");
+            AddLine(nameof(SiteLocation), "Distance", new LocationDifferenceConverter());
             AddLine(nameof(SiteCreationDate), "Date");
         }
 

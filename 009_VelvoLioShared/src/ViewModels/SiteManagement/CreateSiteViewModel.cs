@@ -310,9 +310,10 @@ namespace VelvoLio.Shared.ViewModels.SiteManagement
             // accepted a non-empty name.
             SiteName = SiteName.Trim();
             
-            // A missing location is fetched again before saving, but the site is still saved
-            // without one if that lookup finds nothing.
-            if (SiteLocation == null)
+            // A missing location (null, or the page's "Unknown Location" written back by its entry)
+            // is fetched again before saving, but the site is still saved without one if that
+            // lookup finds nothing.
+            if (SiteLocation == null || SiteLocation == "Unknown Location")
             {
                 await Task.Run(async () => await GetCurrentLocation());
             }

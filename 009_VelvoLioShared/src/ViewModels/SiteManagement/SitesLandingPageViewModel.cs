@@ -264,6 +264,7 @@ namespace VelvoLio.Shared.ViewModels.SiteManagement
             OnDeselectAllExecuted();
             // Throws if the command is invoked with a null site.
             site.IsSelected = true;
+            CheckSelectionChanged();
         }
         private void OnSelectAllExecuted()
         {
