@@ -62,6 +62,9 @@ namespace VelvoLio.Shared.Pages.Menu
                         }
                         // When no device is connected, page stays null and the tap is ignored.
                         break;
+                    case "Deployment":
+                        page = new Deployment.DeploymentTemplateList();
+                        break;
                     case "App Setting":
                         if (await RequestStoragePermission())
                         {

@@ -8,6 +8,7 @@ using VelvoLio.Controller.Functionality;
 using VelvoLio.Controllers;
 using VelvoLio.Controllers.Functionality;
 using VelvoLio.Models;
+using VelvoLio.Shared.Pages.Deployment;
 using VelvoLio.Shared.ViewModels.DataModels;
 using Xamarin.Forms;
 
@@ -19,11 +20,6 @@ namespace VelvoLio.Shared.ViewModels.Deployment
     /// </summary>
     public class BasicTemplateViewModel : VMBase
     {
-        /// <summary>
-        /// Sent after a template is saved so the template list can reload.
-        /// </summary>
-        public const string TemplateSavedMessage = "DeploymentTemplateSaved";
-
         private readonly CreateDeployTemplateModel _model;
         private bool _isEditMode;
         private bool _isViewModeVisible;
@@ -200,10 +196,10 @@ namespace VelvoLio.Shared.ViewModels.Deployment
         }
 
         /// <summary>
-        /// A new template is inserted and the page closed; an edited one is updated and shown
-        /// again in view mode.
+        /// A new template is inserted, an edited one updated; then, as after a site is saved, a
+        /// new list page loads the templates.
         /// </summary>
-        private async void OnSaveExecuted()
+        private void OnSaveExecuted()
         {
             var isNameChanged = !string.Equals(TemplateName, _model.TemplateName, StringComparison.OrdinalIgnoreCase);
             if ((!_isEditMode || isNameChanged) && DBController.Instance.IsTemplateNameExists(TemplateName))
@@ -222,9 +218,6 @@ namespace VelvoLio.Shared.ViewModels.Deployment
             if (_isEditMode)
             {
                 DBController.Instance.UpdateDeploymentTemplate(_model);
-                _isEditMode = false;
-                Title = _model.TemplateName;
-                IsViewModeVisible = true;
             }
             else
             {
@@ -234,9 +227,8 @@ namespace VelvoLio.Shared.ViewModels.Deployment
                 _model.LoggingMode = typeof(LoggingMode).GetField(nameof(LoggingMode.Normal)).GetCustomAttribute<EnumValueDataAttribute>().KeyValue;
                 _model.AdditionalAverageTime = string.Empty;
                 DBController.Instance.SaveDeploymentTemplate(new List<CreateDeployTemplateModel> { _model });
-                await PopAsync();
             }
-            MessagingCenter.Send(this, TemplateSavedMessage);
+            PushPageToMasterDetail(new DeploymentTemplateList());
         }
 
         /// <summary>

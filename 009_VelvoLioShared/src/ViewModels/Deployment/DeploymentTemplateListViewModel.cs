@@ -56,8 +56,6 @@ namespace VelvoLio.Shared.ViewModels.Deployment
             SelectAllCommand = new Command(OnSelectAllExecuted);
             StartStopDeploymentCommand = new Command(OnStartStopDeploymentExecuted);
 
-            // A template saved or edited elsewhere shows up here when the user comes back.
-            MessagingCenter.Subscribe<BasicTemplateViewModel>(this, BasicTemplateViewModel.TemplateSavedMessage, sender => LoadTemplates());
             _ = RefreshDeploymentStatus();
         }
 

@@ -19,7 +19,7 @@ namespace VelvoLio.Shared.ViewModels.Menu
     public class MasterPageMenuItems
     {
         /// <summary>
-        /// Returns six headers in the order they appear in the menu. Headers with sub-items expand;
+        /// Returns the headers in the order they appear in the menu. Headers with sub-items expand;
         /// the rest leave SubMenuItems unset.
         /// </summary>
         public ObservableCollection<MenuHeader> GetMenuItems()
@@ -78,6 +78,7 @@ namespace VelvoLio.Shared.ViewModels.Menu
                     Title = "Device Setting",
                     Icon = "Devicesetting",
                 },
+                new MenuHeader { Title = "Deployment", Icon = "Deployment" },
                 new MenuHeader
                 {
                     Title = "App Setting",
