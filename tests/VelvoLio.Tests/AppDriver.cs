@@ -238,7 +238,8 @@ namespace VelvoLio.Tests
                 }
                 ended = true;
             });
-            RunUntil(() => ended);
+            // A scan still running would make the next app's scan end at once with no device (001 cancels it).
+            RunUntil(() => ended && !Android.Bluetooth.BluetoothAdapter.DefaultAdapter.IsDiscovering);
             Sonde?.GoOutOfRange();
             DBController.Instance.Dispose();
             typeof(DatabaseController).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
