@@ -157,6 +157,16 @@ namespace VelvoLio.Tests
             return found.Invoke(target, arguments);
         }
 
+        /// <summary>The first view of type T on the page (or under the view) that matches, as the user finds it on screen.</summary>
+        public static T Find<T>(Element root, Func<T, bool> match = null) where T : Element
+        {
+            if (root is T found && (match == null || match(found)))
+            {
+                return found;
+            }
+            return ((IElementController)root).LogicalChildren.Select(child => Find(child, match)).FirstOrDefault(view => view != null);
+        }
+
         /// <summary>The user taps a header of the side menu, or a sub-item under it.</summary>
         public void TapMenu(string header, string subItem = null)
         {

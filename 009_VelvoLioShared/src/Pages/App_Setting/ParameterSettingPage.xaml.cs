@@ -32,8 +32,10 @@ namespace VelvoLio.Shared.Pages.App_Setting
             if (e.Item == null)
                 return;
 
-            // A tapped item that is not a SensorSet still navigates, passing a null name.
-            SensorSet itemSelected = e.Item as SensorSet;
+            // A tapped item that is not a SensorSet still navigates, passing a null name. The
+            // stored SensorSet is named in full: the display SensorSet of this namespace
+            // (ParameterSettingsPage.cs) would hide it.
+            VelvoLio.Models.DatabaseModels.SensorSet itemSelected = e.Item as VelvoLio.Models.DatabaseModels.SensorSet;
             await Navigation.PushAsync(new IntermediatePage(itemSelected?.SensorSetName));
         }
     }
