@@ -149,6 +149,14 @@ namespace VelvoLio.Tests
             return app;
         }
 
+        /// <summary>Ends the running app, if any, as Android ends its process (e.g. so that a connected app left
+        /// by a test does not talk on the link of the tests after it).</summary>
+        public static void EndRunning()
+        {
+            running?.End();
+            running = null;
+        }
+
         /// <summary>Calls a method by name, as the XAML or the platform would (e.g. a code-behind event handler).</summary>
         public object Invoke(object target, string method, params object[] arguments)
         {
@@ -218,7 +226,8 @@ namespace VelvoLio.Tests
 
         /// <summary>What ending the app's process would undo, through the app's own code where it has a way: the
         /// link is closed, popups close, the sonde leaves. The database connection has no such way (the next
-        /// start must open the database of its own folders), so it is dropped by resetting the singleton.</summary>
+        /// start must open the database of its own folders), so it is dropped by resetting the singleton; nor has
+        /// the main loop's queue, so it is emptied.</summary>
         private void End()
         {
             StandInHost.Printed -= OnPrinted;
@@ -233,6 +242,14 @@ namespace VelvoLio.Tests
                 ended = true;
             });
             RunUntil(() => ended);
+            // A scan it started ends, and what it had queued on the main loop (timers such as the live data
+            // reading, the scan's broadcasts) goes with it.
+            Android.Bluetooth.BluetoothAdapter.DefaultAdapter.CancelDiscovery();
+            var queue = (System.Collections.IList)typeof(Android.OS.Looper).GetField("queue", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Android.OS.Looper.MainLooper);
+            lock (queue)
+            {
+                queue.Clear();
+            }
             Sonde?.GoOutOfRange();
             DBController.Instance.Dispose();
             typeof(DatabaseController).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);

@@ -29,6 +29,8 @@ namespace VelvoLio.Tests
 
         public CommunicationTests()
         {
+            // An app a test before left running has its own sonde in range and its own link.
+            AppDriver.EndRunning();
             Forms.Init(new Activity(), null);
             sonde = Sonde.PutInRange();
             CommunicationController.Instance.Initialize(transport);

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using SQLite;
-using VelvoLio.Models.DatabaseModels;
 using VelvoLio.Shared.Pages;
 using VelvoLio.Shared.Pages.App_Setting;
 using VelvoLio.Shared.Pages.ContactTALRAREL;
@@ -82,16 +81,8 @@ namespace VelvoLio.Tests
         [Fact]
         public void WithLoginRequiredALaterStartSignsInAKnownUserAndKeepsAnUnknownOneOut()
         {
-            var first = AppDriver.Start();
-            Assert.True(first.RunUntil(() => first.CurrentPage is SignUpPage));
-            SignUp(first, "carol");
-            Assert.True(first.RunUntil(() => first.CurrentPage is BluetoothConnectionPage));
-            Preferences.Set("RequireUserLogin", true);
-
-            var app = AppDriver.Start(keepFolders: true);
-            Assert.True(app.RunUntil(() => app.CurrentPage is SignInPage), string.Join("\n", app.Printed));
+            var app = StartWithLoginRequired("carol");
             var page = app.CurrentPage;
-            var vm = (SignInViewModel)page.BindingContext;
             AppDriver.Find<Entry>(page).Text = "nobody";
             app.Invoke(page, "SignIn_Clicked", AppDriver.Find<Button>(page, b => b.Text == "Sign in"), EventArgs.Empty);
             Assert.True(app.RunUntil(() => app.Printed.Contains("alert: Alert | User does not exist -> OK")), string.Join("\n", app.Printed));
@@ -110,13 +101,7 @@ namespace VelvoLio.Tests
         [Fact]
         public void SignUpFromSignInRefusesATakenIdAndAfterwardsOpensTheOfflineMenu()
         {
-            var first = AppDriver.Start();
-            Assert.True(first.RunUntil(() => first.CurrentPage is SignUpPage));
-            SignUp(first, "carol");
-            Assert.True(first.RunUntil(() => first.CurrentPage is BluetoothConnectionPage));
-            Preferences.Set("RequireUserLogin", true);
-            var app = AppDriver.Start(keepFolders: true);
-            Assert.True(app.RunUntil(() => app.CurrentPage is SignInPage));
+            var app = StartWithLoginRequired("carol");
 
             app.Invoke(app.CurrentPage, "SignUp_Tapped", null, EventArgs.Empty);
             Assert.True(app.RunUntil(() => app.CurrentPage is SignUpPage));
@@ -146,10 +131,14 @@ namespace VelvoLio.Tests
             Assert.Equal(new[] { "carol" }, vm.Users.Select(u => u.UserId));
 
             AppDriver.Find<Switch>(login).IsToggled = true;
-            vm.AddUserVisibleCommand.Execute(false);
+            ((IButtonController)AppDriver.Find<Button>(login, b => b.Text == "Add User")).SendClicked();
+            var add = AppDriver.Find<Button>(login, b => b.Text == "Add");
+            AppDriver.Find<Entry>(login).Text = "CAROL";
+            first.Invoke(login, "AddUser_Clicked", add, EventArgs.Empty);
+            Assert.True(first.RunUntil(() => first.Printed.Contains("alert: Alert | User already exist -> OK")), string.Join("\n", first.Printed));
             AppDriver.Find<Entry>(login).Text = "erin";
-            Assert.True(AppDriver.Find<Button>(login, b => b.Text == "Add").IsEnabled);
-            first.Invoke(login, "AddUser_Clicked", AppDriver.Find<Button>(login, b => b.Text == "Add"), EventArgs.Empty);
+            Assert.True(add.IsEnabled);
+            first.Invoke(login, "AddUser_Clicked", add, EventArgs.Empty);
             Assert.True(first.RunUntil(() => first.Printed.Contains("alert: Alert | Successfully added user -> OK")), string.Join("\n", first.Printed));
             Assert.Equal(new[] { "carol", "erin" }, vm.Users.Select(u => u.UserId));
 
@@ -214,6 +203,19 @@ namespace VelvoLio.Tests
         private static string MenuUserName()
         {
             return ((MasterPageViewModel)((MasterDetailPage)Application.Current.MainPage).Master.BindingContext).UserName;
+        }
+
+        /// <summary>A first start signs the user up, then login is required and the app starts again (SignInPage).</summary>
+        private static AppDriver StartWithLoginRequired(string userId)
+        {
+            var first = AppDriver.Start();
+            Assert.True(first.RunUntil(() => first.CurrentPage is SignUpPage));
+            SignUp(first, userId);
+            Assert.True(first.RunUntil(() => first.CurrentPage is BluetoothConnectionPage));
+            Preferences.Set("RequireUserLogin", true);
+            var app = AppDriver.Start(keepFolders: true);
+            Assert.True(app.RunUntil(() => app.CurrentPage is SignInPage), string.Join("\n", app.Printed));
+            return app;
         }
 
         private static void SignUp(AppDriver app, string userId)
