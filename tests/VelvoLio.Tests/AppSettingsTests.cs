@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using VelvoLio.Controllers.Functionality;
@@ -9,7 +10,6 @@ using VelvoLio.Shared.Pages.Login;
 using VelvoLio.Shared.ViewModels.App_Setting;
 using VelvoLio.Shared.ViewModels.Dashboard;
 using VelvoLio.Shared.ViewModels.Login;
-using VelvoLio.Models.DatabaseModels;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xunit;
@@ -55,8 +55,18 @@ namespace VelvoLio.Tests
             var list = ((ParameterSettingPageViewModel)sets.BindingContext).SensorSet;
             Assert.Equal(new[] { "Sonde", "Conductivity/Temperature", "ODO", "Turbidity", "fDOM", "pH/ORP", "Depth", "Wiper" }, list.Select(set => set.SensorSetName));
 
-            app.Invoke(sets, "SensorList_ItemTapped", AppDriver.Find<ListView>(sets), new ItemTappedEventArgs(null, list[1], 1));
-            Assert.True(app.RunUntil(() => app.CurrentPage is IntermediatePage), string.Join("\n", app.Printed));
+            // Each set in turn (Back between them), Conductivity/Temperature last.
+            foreach (int i in Enumerable.Range(0, list.Count).OrderBy(i => i == 1))
+            {
+                if (app.CurrentPage is IntermediatePage)
+                {
+                    sets.Navigation.PopAsync();
+                }
+                Assert.True(app.RunUntil(() => app.CurrentPage == sets));
+                app.Invoke(sets, "SensorList_ItemTapped", AppDriver.Find<ListView>(sets), new ItemTappedEventArgs(null, list[i], i));
+                Assert.True(app.RunUntil(() => app.CurrentPage is IntermediatePage), list[i].SensorSetName + "\n" + string.Join("\n", app.Printed));
+                Assert.All(((ParameterSettingPageViewModel)app.CurrentPage.BindingContext).ParametersList, p => Assert.False(string.IsNullOrEmpty(p.SelectedUnit)));
+            }
             var page = app.CurrentPage;
             var parameters = ((ParameterSettingPageViewModel)page.BindingContext).ParametersList;
             Assert.Equal(new[] { "Temperature °C", "Conductivity μs/cm", "Salinity psu", "Resistivity ohms-cm", "Sigma kg/m³", "Sigma-T kg/m³" },
@@ -73,7 +83,9 @@ namespace VelvoLio.Tests
             app.TapMenu("Dashboard");
             Assert.True(app.RunUntil(() => app.CurrentPage is LiveDataCollapsedStatus));
             var live = (LiveDataViewModel)app.CurrentPage.BindingContext;
-            Assert.True(app.RunUntil(() => live.ListLiveData?.Any(p => p.ParamCode == 14 && p.Unit == "°F") == true), string.Join("\n", app.Printed));
+            // The sonde reads about 21.5 °C.
+            Assert.True(app.RunUntil(() => live.ListLiveData?.Any(p => p.ParamCode == 14 && p.Unit == "°F" && Math.Abs(double.Parse(p.ParamDisplayValue, CultureInfo.InvariantCulture) - 70.7) < 1) == true),
+                string.Join(", ", live.ListLiveData?.Select(p => p.ParamCode + " " + p.ParamDisplayValue + " " + p.Unit) ?? new string[0]));
             Assert.Equal("°F", DBController.Instance.GetParameterDetails(new[] { 14 }).Single().SelectedUnit);
         }
 
