@@ -69,6 +69,15 @@ namespace Android.OS
             RunUntil(() => false, Timeout.InfiniteTimeSpan);
         }
 
+        /// <summary>Drops every message still queued (the process that queued them has ended); the loop can run on.</summary>
+        public void Quit()
+        {
+            lock (queue)
+            {
+                queue.Clear();
+            }
+        }
+
         internal void Post(Action action, long delayMillis)
         {
             lock (queue)

@@ -150,6 +150,14 @@ namespace VelvoLio.Tests
             return app;
         }
 
+        /// <summary>Ends the running app, if any, as Android ends its process (e.g. so that a connected app left
+        /// by a test does not talk on the link of the tests after it).</summary>
+        public static void EndRunning()
+        {
+            running?.End();
+            running = null;
+        }
+
         /// <summary>Calls a method by name, as the XAML or the platform would (e.g. a code-behind event handler).</summary>
         public object Invoke(object target, string method, params object[] arguments)
         {
@@ -171,6 +179,16 @@ namespace VelvoLio.Tests
                 done = true;
             });
             RunUntil(() => done);
+        }
+
+        /// <summary>The first view of type T on the page (or under the view) that matches, as the user finds it on screen.</summary>
+        public static T Find<T>(Element root, Func<T, bool> match = null) where T : Element
+        {
+            if (root is T found && (match == null || match(found)))
+            {
+                return found;
+            }
+            return ((IElementController)root).LogicalChildren.Select(child => Find(child, match)).FirstOrDefault(view => view != null);
         }
 
         /// <summary>The user taps a header of the side menu, or a sub-item under it.</summary>
@@ -224,7 +242,8 @@ namespace VelvoLio.Tests
 
         /// <summary>What ending the app's process would undo, through the app's own code where it has a way: the
         /// link is closed, popups close, the sonde leaves. The database connection has no such way (the next
-        /// start must open the database of its own folders), so it is dropped by resetting the singleton.</summary>
+        /// start must open the database of its own folders), so it is dropped by resetting the singleton; nor has
+        /// the main loop's queue, so it is emptied.</summary>
         private void End()
         {
             StandInHost.Printed -= OnPrinted;
@@ -238,8 +257,11 @@ namespace VelvoLio.Tests
                 }
                 ended = true;
             });
-            // A scan still running would make the next app's scan end at once with no device (001 cancels it).
-            RunUntil(() => ended && !Android.Bluetooth.BluetoothAdapter.DefaultAdapter.IsDiscovering);
+            RunUntil(() => ended);
+            // A scan it started ends, and what it had queued on the main loop (timers such as the live data
+            // reading, the scan's broadcasts) goes with it, as with an ended process.
+            Android.Bluetooth.BluetoothAdapter.DefaultAdapter.CancelDiscovery();
+            Android.OS.Looper.MainLooper.Quit();
             Sonde?.GoOutOfRange();
             DBController.Instance.Dispose();
             typeof(DatabaseController).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
