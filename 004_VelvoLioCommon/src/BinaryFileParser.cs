@@ -481,7 +481,7 @@ namespace VelvoLio.Common
             siteInfo.UserId = System.Text.Encoding.Unicode.GetString(dataPart.Skip(index).Take(BinaryFileFormat.UserIdLength).ToArray());
             index += BinaryFileFormat.UserIdLength;
 
-            siteInfo.SiteName = System.Text.Encoding.Unicode.GetString(dataPart.Skip(index).Take(BinaryFileFormat.SiteInfoLength).ToArray());
+            siteInfo.SiteName = System.Text.Encoding.Unicode.GetString(dataPart.Skip(index).Take(BinaryFileFormat.SiteInfoLength).ToArray()).TrimEnd('\0');
             index += BinaryFileFormat.SiteInfoLength;
 
             siteInfo.TemplateName = System.Text.Encoding.Unicode.GetString(dataPart.Skip(index).Take(BinaryFileFormat.TemplateLength).ToArray());

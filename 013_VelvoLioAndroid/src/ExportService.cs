@@ -30,9 +30,12 @@ namespace VelvoLio.Droid
             File.WriteAllBytes(Path.Combine(RootFilePath("Data Management"), fileName), data);
         }
 
+        /// <summary>
+        /// Done when it returns: TransferBinPage checks the list as soon as it appears.
+        /// </summary>
         public Task<List<string>> GetBinFilesFromDownload()
         {
-            return Task.Run(() => Directory.GetFiles(RootFilePath("Data Management"), "*.bin").Select(Path.GetFileName).ToList());
+            return Task.FromResult(Directory.GetFiles(RootFilePath("Data Management"), "*.bin").Select(Path.GetFileName).ToList());
         }
 
         public void ExportToCSV(StringBuilder data, string fileName)

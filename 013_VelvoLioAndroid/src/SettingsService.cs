@@ -30,7 +30,7 @@ namespace VelvoLio.Droid
         {
             var root = Android.OS.Environment.ExternalStorageDirectory.AbsolutePath;
             Directory.CreateDirectory(root);
-            return new DriveInfo(root).AvailableFreeSpace > fileSize;
+            return new Android.OS.StatFs(root).AvailableBytes > fileSize;
         }
     }
 }

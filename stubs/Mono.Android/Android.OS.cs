@@ -1,5 +1,5 @@
-// Stand-in for Android.OS: the main thread's message loop (Looper, Handler), Bundle, IParcelable and Environment
-// (external storage under the VELVOLIO_STORAGE setting). The thread that runs the loop is the main thread while
+// Stand-in for Android.OS: the main thread's message loop (Looper, Handler), Bundle, IParcelable, Environment
+// (external storage under the VELVOLIO_STORAGE setting) and StatFs (free space, or the VELVOLIO_FREE_SPACE setting). The thread that runs the loop is the main thread while
 // it runs it; the host runs it with Looper.RunOnce/RunUntil/RunFor/Loop.
 using System;
 using System.Collections.Generic;
@@ -227,6 +227,26 @@ namespace Android.OS
         public static Java.IO.File GetExternalStoragePublicDirectory(string type)
         {
             return new Java.IO.File(System.IO.Path.Combine(ExternalStorageDirectory.AbsolutePath, type));
+        }
+    }
+
+    public class StatFs : Java.Lang.Object
+    {
+        private readonly string path;
+
+        public StatFs(string path)
+        {
+            this.path = path;
+        }
+
+        /// <summary>The bytes free for the app: the VELVOLIO_FREE_SPACE setting, else the drive's free space.</summary>
+        public long AvailableBytes
+        {
+            get
+            {
+                var setting = System.Environment.GetEnvironmentVariable("VELVOLIO_FREE_SPACE");
+                return string.IsNullOrEmpty(setting) ? new System.IO.DriveInfo(path).AvailableFreeSpace : long.Parse(setting, System.Globalization.CultureInfo.InvariantCulture);
+            }
         }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for a file the sonde has logged: the bytes of its binary log (little-endian records "AD DE", type, length,
-// data, CRC) with one session of the network given, a site record and ten samples taken every 15 minutes.
+// data, CRC) with one session of the network given, a site record and the samples taken every 15 minutes.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,11 +11,10 @@ namespace StandInSonde
     internal static class LoggedFile
     {
         private const byte SessionId = 1;
-        private const int Samples = 10;
         private const int IntervalSeconds = 900;
         private static readonly DateTime Start = new DateTime(2024, 12, 13, 10, 0, 0, DateTimeKind.Utc);
 
-        internal static byte[] Build(IReadOnlyList<Module> modules, Func<int, float> reading, string sondeId)
+        internal static byte[] Build(IReadOnlyList<Module> modules, Func<int, float> reading, string sondeId, int samples)
         {
             var parameters = modules.SelectMany(m => m.Codes.Select(code => new { m.Port, Code = code })).ToList();
             var file = new List<byte>();
@@ -49,7 +48,7 @@ namespace StandInSonde
             site.AddRange(new byte[5]);
             AddRecord(file, 2, site);
             // Data records: time, milliseconds, sample index, fault status, then one value per parameter.
-            for (int k = 0; k < Samples; k++)
+            for (int k = 0; k < samples; k++)
             {
                 var data = new List<byte> { SessionId };
                 data.AddRange(Le((long)(Start.AddSeconds(k * IntervalSeconds) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds, 4));

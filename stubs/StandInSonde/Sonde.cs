@@ -32,7 +32,7 @@ namespace StandInSonde
         private readonly Dictionary<string, byte[]> registers = new Dictionary<string, byte[]>();
         private readonly Dictionary<string, byte[]> factoryCoefficients = new Dictionary<string, byte[]>();
         private readonly Dictionary<string, float> appliedStandards = new Dictionary<string, float>();
-        private readonly byte[] loggedFile;
+        private byte[] loggedFile;
         private readonly string loggedFileName;
         private long clockOffset;
         private byte sample;
@@ -83,7 +83,7 @@ namespace StandInSonde
                 Profile(odo, measurement, new byte[] { 1, 1 }, measurement == 10 ? Floats(0, 0.5f, 1, 20) : Floats(0, 1, 50, 150),
                     Floats(1, 0, 0), Floats(0.5f, 1.5f, -10, 10, -1, 1), Floats(0, 1.02f, 0));
             }
-            loggedFile = LoggedFile.Build(Modules, code => Nominal[code], SondeId);
+            loggedFile = LoggedFile.Build(Modules, code => Nominal[code], SondeId, 10);
             loggedFileName = "EXO_" + sonde.Serial + "_241213_100000.bin";
             Device = new BluetoothDevice("talrarel%20Sonde%20" + sonde.Serial, "00:A0:96:19:D4:30", Bond.Bonded, () => new SondeLink(this));
         }
@@ -102,6 +102,15 @@ namespace StandInSonde
 
         /// <summary>How many times a wiper start (variable 201) was received.</summary>
         public int WiperStarts { get; private set; }
+
+        /// <summary>The logged file is logged anew (same name) with this many samples; 0: a session with no data.</summary>
+        public void Relog(int samples)
+        {
+            lock (gate)
+            {
+                loggedFile = LoggedFile.Build(Modules, code => Nominal[code], SondeId, samples);
+            }
+        }
 
         /// <summary>A new sonde (in its first state) put in range of the stand-in Bluetooth adapter.</summary>
         public static Sonde PutInRange()

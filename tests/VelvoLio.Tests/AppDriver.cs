@@ -112,7 +112,7 @@ namespace VelvoLio.Tests
                     // A file the ended app was still writing; the folder stays in the temp folder.
                 }
             }
-            foreach (var name in new[] { "VELVOLIO_ALERT_ANSWER", "VELVOLIO_ACTION_SHEET", "VELVOLIO_LOCATION", "VELVOLIO_PHOTO", "VELVOLIO_BATTERY" })
+            foreach (var name in new[] { "VELVOLIO_ALERT_ANSWER", "VELVOLIO_ACTION_SHEET", "VELVOLIO_LOCATION", "VELVOLIO_PHOTO", "VELVOLIO_BATTERY", "VELVOLIO_FREE_SPACE" })
             {
                 Environment.SetEnvironmentVariable(name, null);
             }
@@ -149,12 +149,24 @@ namespace VelvoLio.Tests
             return app;
         }
 
-        /// <summary>Calls a method by name, as the XAML or the platform would (e.g. a code-behind event handler).</summary>
+        /// <summary>Calls a method by name, as the XAML or the platform would (e.g. a code-behind event handler): on
+        /// the main thread, so what it awaits goes on in the main loop.</summary>
         public object Invoke(object target, string method, params object[] arguments)
         {
             var found = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
                 .Single(m => m.Name == method && m.GetParameters().Length == arguments.Length);
-            return found.Invoke(target, arguments);
+            object result = null;
+            bool called = false;
+            Android.OS.Looper.RunUntil(() =>
+            {
+                if (!called)
+                {
+                    called = true;
+                    result = found.Invoke(target, arguments);
+                }
+                return true;
+            }, TimeSpan.Zero);
+            return result;
         }
 
         /// <summary>The user taps a header of the side menu, or a sub-item under it.</summary>

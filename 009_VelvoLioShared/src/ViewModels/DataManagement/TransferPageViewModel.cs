@@ -1,12 +1,15 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Windows.Input;
 using Newtonsoft.Json;
 using VelvoLio.Common;
 using VelvoLio.Controller.Functionality;
 using VelvoLio.Interface;
+using VelvoLio.Interfaces;
 using VelvoLio.Models;
 using VelvoLio.Models.DatabaseModels;
+using VelvoLio.Shared.Helpers;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 
@@ -19,6 +22,7 @@ namespace VelvoLio.Shared.ViewModels.DataManagement
     {
         private readonly List<CreateDeployTemplateModel> _templates;
         private readonly List<Site> _sites;
+        private readonly List<string> _fileNames;
         private string _email;
         private string _subject;
         private string _message;
@@ -27,8 +31,11 @@ namespace VelvoLio.Shared.ViewModels.DataManagement
         {
             _templates = templateModel;
             _sites = selectedSites;
+            _fileNames = fileNames ?? new List<string>();
             AttachedFileNames = fileNames == null ? string.Empty : string.Join(Environment.NewLine, fileNames);
             TransferCommand = new Command(OnTransferExecuted);
+            // The data pages show the loader before they open this page and leave it to this page to close.
+            _ = Utils.Instance.StopLoader();
         }
 
         public string Email
@@ -58,7 +65,7 @@ namespace VelvoLio.Shared.ViewModels.DataManagement
 
         /// <summary>
         /// The e-mail carries the message, the names of the attached items and, for sites and
-        /// templates, their saved details.
+        /// templates, their saved details; the named files in "Data Management" are attached.
         /// </summary>
         private async void OnTransferExecuted()
         {
@@ -82,14 +89,23 @@ namespace VelvoLio.Shared.ViewModels.DataManagement
                 body += Environment.NewLine + JsonConvert.SerializeObject(_templates, Formatting.Indented);
             }
 
+            var email = new EmailMessage
+            {
+                Subject = Subject,
+                Body = body,
+                To = new List<string> { Email.Trim() }
+            };
+            foreach (var fileName in _fileNames)
+            {
+                var path = Path.Combine(DependencyService.Get<IExport>().RootFilePath("Data Management"), fileName);
+                if (File.Exists(path))
+                {
+                    email.Attachments.Add(new EmailAttachment(path));
+                }
+            }
             try
             {
-                await Xamarin.Essentials.Email.ComposeAsync(new EmailMessage
-                {
-                    Subject = Subject,
-                    Body = body,
-                    To = new List<string> { Email.Trim() }
-                });
+                await Xamarin.Essentials.Email.ComposeAsync(email);
             }
             catch (FeatureNotSupportedException)
             {
