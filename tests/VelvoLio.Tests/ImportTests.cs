@@ -48,7 +48,7 @@ namespace VelvoLio.Tests
             Assert.Equal(1590, new FileInfo(Path.Combine(folder, BinName)).Length);
             var rows = File.ReadAllLines(Path.Combine(folder, BinName + ".csv")).Skip(8).Where(line => line.Length > 0).ToList();
             Assert.Equal(10, rows.Count);
-            Assert.StartsWith("12/13/2024,10:00:00 AM,00:00:01,North Bank,760,", rows[0]);
+            Assert.StartsWith("12/13/2024,10:00:00 AM,00:00:01,North Bank,760,", rows[0], StringComparison.Ordinal);
             Assert.True(listed.IsImported);
             Assert.True(DBController.Instance.GetBinDataHeader(BinName).IsImported);
             // A second tap does not download it again.

@@ -2,102 +2,152 @@ using System;
 using System.IO;
 using System.Linq;
 using VelvoLio.Controllers.Functionality;
-using VelvoLio.Models;
-using VelvoLio.Shared;
+using VelvoLio.Shared.CustomControls;
 using VelvoLio.Shared.Pages;
 using VelvoLio.Shared.ViewModels.DataManagement;
 using Xamarin.Forms;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace VelvoLio.Tests
 {
+    /// <summary>Issue 15: recorded data — list, search, view, delete, transfer (on the CSV the import made).</summary>
     public class RecordedDataTests
     {
-        private readonly ITestOutputHelper output;
-        public RecordedDataTests(ITestOutputHelper output) { this.output = output; }
+        private const string BinName = "EXO_19A054320_241213_100000.bin";
 
-        private AppDriver Imported()
+        /// <summary>The sonde's file (of this many samples) imported, then Manage Recorded Data.</summary>
+        private static AppDriver Recorded(int samples = 10)
         {
             var app = AppDriver.StartConnected();
-            app.TapMenu("Data Management", "Import Sonde Data");
-            Assert.True(app.RunUntil(() => app.CurrentPage is ImportFileListView));
-            var vm = (ImportFileListViewModel)app.CurrentPage.BindingContext;
-            Assert.True(app.RunUntil(() => vm.ImportedFiles?.Count > 0, 20));
-            app.Invoke(app.CurrentPage, "lstExoData_ItemTapped", null, new ItemTappedEventArgs(null, vm.ImportedFiles[0], 0));
-            Assert.True(app.RunUntil(() => app.Printed.Any(l => l.Contains("Download complete")), 30));
+            app.Sonde.Relog(samples);
+            Assert.Contains("Download complete", ImportTests.Download(app, ImportTests.OpenImport(app)));
             app.TapMenu("Data Management", "Manage Recorded Data");
-            Assert.True(app.RunUntil(() => app.CurrentPage is RecordedDataPage && ((RecordedDataPageViewModel)app.CurrentPage.BindingContext).ListDeviceFileData?.Count > 0, 10));
+            Assert.True(app.RunUntil(() => (app.CurrentPage.BindingContext as RecordedDataPageViewModel)?.ListDeviceFileData?.Count > 0));
             return app;
         }
 
-        [Fact]
-        public void Search()
+        private static T Find<T>(Element element) where T : Element
         {
-            var app = Imported();
-            app.Invoke(app.CurrentPage, "Search_Clicked", null, EventArgs.Empty);
-            Assert.True(app.RunUntil(() => app.CurrentPage is SearchRecordedPage));
-            var svm = (SearchRecordedViewModel)app.CurrentPage.BindingContext;
-            svm.SiteName = "North";
-            svm.InstrumentSerialNumber = "19C05";
-            svm.StartDate = "12-01-2024";
-            svm.EndDate = "12-31-2024";
-            app.Invoke(app.CurrentPage, "Apply_Clicked", null, EventArgs.Empty);
-            bool ok = app.RunUntil(() => app.CurrentPage is SearchResultPage);
-            output.WriteLine(string.Join("\n", app.Printed));
-            Assert.True(ok);
-            var rvm = (SearchResultPageViewModel)app.CurrentPage.BindingContext;
-            output.WriteLine(rvm.FileCount + " " + string.Join("", rvm.FormattedSearchMessage.Spans.Select(s => s.Text)));
-            foreach (var f in rvm.ExoFileResultData) output.WriteLine(f.ID + " " + f.FileName);
-            foreach (var f in DBController.Instance.GetAllExoFileList()) output.WriteLine("db " + f.ID + " " + f.FileName);
-            // grid
-            rvm.LongPressedCommand.Execute(rvm.ExoFileResultData[0]);
-            app.Invoke(app.CurrentPage, "SelectedTopBar_ViewEvent", null, EventArgs.Empty);
-            ok = app.RunUntil(() => app.CurrentPage is DataListViewPage, 10);
-            output.WriteLine(string.Join("\n", app.Printed));
-            Assert.True(ok);
-            var dl = (DataListViewModel)app.CurrentPage.BindingContext;
-            dl.NextButtonCommand.Execute(null);
-            output.WriteLine(dl.RecordNumber + " " + dl.Time);
-            dl.ReOrder.Execute(null);
-            var first = dl.EditListLiveData[0];
-            dl.EditListLiveData.Move(0, 3);
-            app.Invoke(app.CurrentPage, "OnSaveClick", null, EventArgs.Empty);
-            ok = app.RunUntil(() => dl.IsGridVisible && app.CurrentPage is DataListViewPage, 10);
-            output.WriteLine(string.Join("\n", app.Printed));
-            output.WriteLine(dl.RecordNumber + " " + dl.Time + " " + string.Join(";", dl.SelectedDataSet.Keys.Take(5)).Replace("\n","|"));
-            Assert.True(ok);
-            app.Invoke(app.CurrentPage, "GridIcon_Clicked", null, EventArgs.Empty);
-            ok = app.RunUntil(() => app.CurrentPage is VelvoLio.Shared.Views.DataViewPage, 10);
-            output.WriteLine(string.Join("\n", app.Printed));
-            Assert.True(ok);
-            var gv = (DataViewViewModel)app.CurrentPage.BindingContext;
-            output.WriteLine(gv.GridViewCollection.Count + " cols " + string.Join(";", gv.Columns.Select(c => c.Title)).Replace("\n","|") + " next " + gv.NextButtonVisibilityState);
-            app.Invoke(app.CurrentPage, "Transfer_Clicked", null, EventArgs.Empty);
-            ok = app.RunUntil(() => app.CurrentPage is TransferPage, 10);
-            output.WriteLine(string.Join("\n", app.Printed));
-            Assert.True(ok);
-            var tvm = (TransferPageViewModel)app.CurrentPage.BindingContext;
-            tvm.Email = "a@b.c"; tvm.Subject = "S"; tvm.Message = "M";
-            tvm.TransferCommand.Execute(null);
-            app.RunFor(1);
-            output.WriteLine(string.Join("\n", app.Printed));
+            return element as T ?? element.LogicalChildren.Select(Find<T>).FirstOrDefault(found => found != null);
         }
 
         [Fact]
-        public void Delete()
+        public void RecordedFilesAreListedSelectedAndTheSelectedDeleted()
         {
-            var app = Imported();
-            var rvm = (RecordedDataPageViewModel)app.CurrentPage.BindingContext;
-            rvm.LongPressedCommand.Execute(rvm.ListDeviceFileData[0]);
-            rvm.SelectAllCommand.Execute(null);
-            app.Invoke(app.CurrentPage, "CheckChanged", null, EventArgs.Empty);
-            output.WriteLine(rvm.SelectedCount + " " + rvm.IsSelectAll);
-            app.Invoke(app.CurrentPage, "SelectedTopBar_DeleteEvent", null, EventArgs.Empty);
-            app.RunFor(1);
-            output.WriteLine(string.Join("\n", app.Printed));
-            output.WriteLine(rvm.ListDeviceFileData.Count + " " + DBController.Instance.GetAllExoFileList().Count);
-            foreach (var f in Directory.GetFiles(Path.Combine(app.Storage, "Data Management"))) output.WriteLine(f);
+            var app = Recorded();
+            var page = app.CurrentPage;
+            var recorded = (RecordedDataPageViewModel)page.BindingContext;
+            var file = Assert.Single(recorded.ListDeviceFileData);
+            Assert.Equal((10, "North Bank", "12/13/2024  10:00:00 AM", "12/13/2024  12:15:00 PM"), (file.DataSetNumber, file.SiteName, file.StartTime, file.EndTime));
+
+            recorded.LongPressedCommand.Execute(file);
+            app.Invoke(page, "ItemClicked", new Grid { BindingContext = file }, EventArgs.Empty);
+            Assert.Equal((false, 0, false), (file.IsSelected, recorded.SelectedCount, recorded.IsSelectAll));
+            recorded.SelectAllCommand.Execute(null);
+            app.Invoke(page, "CheckChanged", null, EventArgs.Empty);
+            Assert.Equal((true, 1, true), (file.IsSelected, recorded.SelectedCount, recorded.IsSelectAll));
+            app.Invoke(page, "SelectedTopBar_DeleteEvent", null, EventArgs.Empty);
+
+            Assert.True(app.RunUntil(() => recorded.ListDeviceFileData.Count == 0));
+            Assert.Contains("alert: ALERT | Do you want to delete these files -> Yes", app.Printed);
+            Assert.Empty(Directory.GetFiles(Path.Combine(app.Storage, "Data Management")));
+            Assert.Null(DBController.Instance.GetExoFile(BinName));
+            Assert.Null(DBController.Instance.GetBinDataHeader(BinName));
+            Assert.False(recorded.IsSelectionVisible);
+        }
+
+        [Fact]
+        public void SearchFindsTheFileByNameSiteInstrumentAndDatesAndSaysWhenNothingMatches()
+        {
+            var app = Recorded();
+            app.Invoke(app.CurrentPage, "Search_Clicked", null, EventArgs.Empty);
+            Assert.True(app.RunUntil(() => app.CurrentPage is SearchRecordedPage));
+            var search = (SearchRecordedViewModel)app.CurrentPage.BindingContext;
+            // No filter at all is refused.
+            search.StartDate = search.EndDate = string.Empty;
+            app.Invoke(app.CurrentPage, "Apply_Clicked", null, EventArgs.Empty);
+            Assert.True(app.RunUntil(() => app.Printed.Any(line => line.Contains("Please select any filter options"))));
+            Assert.IsType<SearchRecordedPage>(app.CurrentPage);
+
+            search.FileName = "241213";
+            search.SiteName = "North";
+            search.InstrumentSerialNumber = "19C054322";
+            search.InstrumentName = "MySonde";
+            search.StartDate = "12-13-2024";
+            search.EndDate = "12-31-2024";
+            app.Invoke(app.CurrentPage, "Apply_Clicked", null, EventArgs.Empty);
+            Assert.True(app.RunUntil(() => app.CurrentPage is SearchResultPage));
+            var results = (SearchResultPageViewModel)app.CurrentPage.BindingContext;
+            Assert.Equal(BinName, Assert.Single(results.ExoFileResultData).FileName);
+            Assert.Equal("File name \"241213\"and/ or Site name \"North\"and/ or Instrument serial number \"19C054322\"and/ or Instrument name \"MySonde\"and/ or Start date \"12-13-2024\"and/ or End date \"12-31-2024\"",
+                string.Concat(results.FormattedSearchMessage.Spans.Select(span => span.Text)));
+
+            // A new search from the results: the default dates (the last month) hold no file.
+            app.Invoke(app.CurrentPage, "Search_Clicked", null, EventArgs.Empty);
+            Assert.True(app.RunUntil(() => app.CurrentPage is SearchRecordedPage));
+            ((SearchRecordedViewModel)app.CurrentPage.BindingContext).SiteName = "North Bank";
+            app.Invoke(app.CurrentPage, "Apply_Clicked", null, EventArgs.Empty);
+            Assert.True(app.RunUntil(() => app.CurrentPage is SearchResultPage));
+            results = (SearchResultPageViewModel)app.CurrentPage.BindingContext;
+            Assert.Equal(0, results.FileCount);
+            Assert.Empty(results.ExoFileResultData);
+        }
+
+        [Fact]
+        public void AFileIsViewedAsAPagedListReorderedAndAsAPagedGrid()
+        {
+            var app = Recorded(samples: 12);
+            var recorded = (RecordedDataPageViewModel)app.CurrentPage.BindingContext;
+            app.Invoke(app.CurrentPage, "ItemClicked", new Grid { BindingContext = recorded.ListDeviceFileData[0] }, EventArgs.Empty);
+            Assert.True(app.RunUntil(() => app.CurrentPage is DataListViewPage));
+            var page = app.CurrentPage;
+            var list = (DataListViewModel)page.BindingContext;
+            Assert.Equal(("Data Set No. 1 Of 12", "Dataset 100000", "12/13/2024", "10:00:00 AM"), (list.RecordNumber, list.RecordSet, list.Date, list.Time));
+            list.NextButtonCommand.Execute(null);
+            Assert.Equal(("Data Set No. 2 Of 12", "10:15:00 AM"), (list.RecordNumber, list.Time));
+            Assert.Equal("Barometer ( mmhg )\n19A054320", list.SelectedDataSet.Keys.First().Replace("\r", string.Empty));
+            Assert.Equal("760.8", list.SelectedDataSet.Values.First());
+
+            // The user drags Barometer below Temperature and Conductivity, and saves the order.
+            list.ReOrder.Execute(null);
+            Find<DraggableListView>(page).MoveItem(0, 3);
+            app.Invoke(page, "OnSaveClick", null, EventArgs.Empty);
+            Assert.True(app.RunUntil(() => list.IsGridVisible && app.CurrentPage == page && list.SelectedDataSet.Keys.ElementAt(3).StartsWith("Barometer")));
+            Assert.Equal(new[] { "Battery", "Temperature", "Conductivity" }, list.SelectedDataSet.Keys.Take(3).Select(key => key.Split(' ')[0]));
+            Assert.Equal("Data Set No. 2 Of 12", list.RecordNumber);
+
+            app.Invoke(page, "GridIcon_Clicked", null, EventArgs.Empty);
+            Assert.True(app.RunUntil(() => app.CurrentPage is VelvoLio.Shared.Views.DataViewPage));
+            var grid = (DataViewViewModel)app.CurrentPage.BindingContext;
+            Assert.Equal(new[] { "Date", "Time", "Site Name", "Battery ( Volts )" }, grid.Columns.Take(4).Select(column => column.Title.Split('\n')[0]));
+            Assert.Equal(10, grid.GridViewCollection.Count);
+            Assert.Equal((false, true), (grid.PreviousButtonVisibilityState, grid.NextButtonVisibilityState));
+            grid.NextButtonCommand.Execute(null);
+            Assert.True(app.RunUntil(() => grid.GridViewCollection.Count == 2 && app.CurrentPage is VelvoLio.Shared.Views.DataViewPage));
+            Assert.Equal("12:30:00 PM", grid.GridViewCollection[0].Values["Time (hh:mm:ss tt)"]);
+            Assert.Equal((true, false), (grid.PreviousButtonVisibilityState, grid.NextButtonVisibilityState));
+        }
+
+        [Fact]
+        public void TheSelectedFilesAreEmailedWithThemAttached()
+        {
+            var app = Recorded();
+            var recorded = (RecordedDataPageViewModel)app.CurrentPage.BindingContext;
+            recorded.LongPressedCommand.Execute(recorded.ListDeviceFileData[0]);
+            app.Invoke(app.CurrentPage, "SelectedTopBar_TransferEvent", null, EventArgs.Empty);
+            Assert.True(app.RunUntil(() => app.CurrentPage is TransferPage));
+            var transfer = (TransferPageViewModel)app.CurrentPage.BindingContext;
+            Assert.Equal(BinName, transfer.AttachedFileNames);
+
+            transfer.TransferCommand.Execute(null);
+            Assert.True(app.RunUntil(() => app.Printed.Any(line => line.Contains("Please enter an email id"))));
+            transfer.Email = " lab@example.org ";
+            transfer.Subject = "North Bank";
+            transfer.Message = "December's readings";
+            transfer.TransferCommand.Execute(null);
+
+            var mail = File.ReadAllLines(Path.Combine(app.AppData, "outbox", "message-1.txt"));
+            Assert.Equal(new[] { "To: lab@example.org", "Subject: North Bank", "Attachment: " + Path.Combine(app.Storage, "Data Management", BinName), string.Empty, "December's readings" }, mail.Take(5));
         }
     }
 }
