@@ -113,7 +113,7 @@ namespace VelvoLio.Tests
                     // A file the ended app was still writing; the folder stays in the temp folder.
                 }
             }
-            foreach (var name in new[] { "VELVOLIO_ALERT_ANSWER", "VELVOLIO_ACTION_SHEET", "VELVOLIO_LOCATION", "VELVOLIO_PHOTO", "VELVOLIO_BATTERY" })
+            foreach (var name in new[] { "VELVOLIO_ALERT_ANSWER", "VELVOLIO_ACTION_SHEET", "VELVOLIO_LOCATION", "VELVOLIO_PHOTO", "VELVOLIO_BATTERY", "VELVOLIO_FREE_SPACE" })
             {
                 Environment.SetEnvironmentVariable(name, null);
             }
