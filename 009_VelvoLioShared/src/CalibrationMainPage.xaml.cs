@@ -8,6 +8,7 @@ using VelvoLio.Common;
 using VelvoLio.Localization;
 using VelvoLio.Shared.ViewModels.Misc;
 using VelvoLio.Models.ResponseModels;
+using VelvoLio.Models.Domain.Common;
 
 namespace VelvoLio.Shared
 {
@@ -28,6 +29,25 @@ namespace VelvoLio.Shared
             BindingContext = calibrationMainPageViewModel;
         }
 
+        /// <summary>
+        /// The calibration page of the sensor (turbidity, optical DO or fDOM); null for any other
+        /// device.
+        /// </summary>
+        public static Page SensorPage(AddressDataParamListModel sensor)
+        {
+            switch (sensor.HardwareType)
+            {
+                case HardwareType.Turbidity:
+                    return new Calibration(sensor);
+                case HardwareType.Optical_DO:
+                    return new DOCalibration(sensor);
+                case HardwareType.fDOM:
+                    return new FdomCalibration();
+                default:
+                    return null;
+            }
+        }
+
         private async void Fdom_Clicked(object sender, EventArgs e)
         {
            
@@ -45,6 +65,11 @@ namespace VelvoLio.Shared
                 if (addressDevice != null)
                 {
                     int Port = addressDevice.Port;
+                    Page page = SensorPage(addressDevice);
+                    if (page != null)
+                    {
+                        await Navigation.PushAsync(page);
+                    }
                 }               
             }
             else if(calibrationMainPageViewModel.CurrentSondeDeployedStatus == SondeDeploymentStatus.PreDeployed)

@@ -121,6 +121,15 @@ namespace VelvoLio.Shared.Pages.Menu
                         page = new Site_Management.CreateSitePage();
                     }
                     break;
+                case "Calibrate Sensor":
+                    page = new CalibrationMainPage();
+                    break;
+                case "Calibrate Records":
+                    page = new CalibrationRecordView();
+                    break;
+                case "Sensor Reminder":
+                    page = new Calibration.CalibrateLandingPage();
+                    break;
                 // The support entries leave page null, so the menu stays where it is.
                 case "Call TALRAREL Support":
                     masterPageVM.PlacePhoneCall("+1 (555) 010-0199");

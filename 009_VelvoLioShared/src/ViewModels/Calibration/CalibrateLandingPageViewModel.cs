@@ -11,6 +11,7 @@ using VelvoLio.Models.ResponseModels;
 using VelvoLio.CalibrationInterface;
 using VelvoLio.Controller.Functionality;
 using VelvoLio.Models.Domain.Common;
+using VelvoLio.Shared.ViewModels.DataModels;
 
 namespace VelvoLio.Shared.ViewModels.Calibration
 {
@@ -38,8 +39,8 @@ namespace VelvoLio.Shared.ViewModels.Calibration
             try
             {
                 IsLoading = true;
-                await CheckForHardwareType(LiveDataController.Instance.DeviceTypeCodeList);
-                var executionResult = await _calibrationManager.GetCalibrationDetails(LiveDataController.Instance.DeviceTypeCodeList);
+                await CheckForHardwareType(ApplicationState.Instance.DeviceNetwork);
+                var executionResult = await _calibrationManager.GetCalibrationDetails(ApplicationState.Instance.DeviceNetwork);
                 if (executionResult.ExecutionStatus)
                 {
                     // The cast gives null if Value is not an IList<IDeviceDetail>.

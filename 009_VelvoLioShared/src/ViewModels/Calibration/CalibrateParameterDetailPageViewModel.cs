@@ -5,7 +5,9 @@ using VelvoLio.Controller.Functionality;
 using VelvoLio.Controllers.Functionality;
 using VelvoLio.Models.Domain.Common;
 using VelvoLio.Shared.Pages.Calibration;
+using VelvoLio.Shared.ViewModels.DataModels;
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Forms;
@@ -203,8 +205,14 @@ namespace VelvoLio.Shared.ViewModels.Calibration
             UIMessageController.DisplayAlert("Deployment", "Failed to get Deployment status", "OK");
         }
 
-        private void StartCaibration()
+        /// <summary>
+        /// Opens the calibration page of the device this parameter belongs to.
+        /// </summary>
+        private async void StartCaibration()
         {
+            var sensor = ApplicationState.Instance.DeviceNetwork.First(device => device.IsSameAddress(DeviceDetail.YSIPAddress));
+            var detailPage = Application.Current.MainPage as VelvoLio.Shared.Pages.Menu.BralevoMasterDetailPage;
+            await detailPage.Detail.Navigation.PushAsync(CalibrationMainPage.SensorPage(sensor));
         }
 
         #endregion

@@ -19,7 +19,7 @@ namespace VelvoLio.Shared.ViewModels.Menu
     public class MasterPageMenuItems
     {
         /// <summary>
-        /// Returns six headers in the order they appear in the menu. Headers with sub-items expand;
+        /// Returns the headers in the order they appear in the menu. Headers with sub-items expand;
         /// the rest leave SubMenuItems unset.
         /// </summary>
         public ObservableCollection<MenuHeader> GetMenuItems()
@@ -73,6 +73,7 @@ namespace VelvoLio.Shared.ViewModels.Menu
                     Icon = "SiteMgmt",
                     SubMenuItems = siteManagementMenu,
                 },
+                new MenuHeader { Title = "Calibration", Icon = "Calibration", SubMenuItems = calibrationMenu },
                 new MenuHeader
                 {
                     Title = "Device Setting",

@@ -281,6 +281,7 @@ namespace VelvoLio.Shared.ViewModels.Misc
                 {
                     if (BitConverter.ToString(LiveDataController.Instance.DeviceTypeCodeList[i].Address).Replace("-", string.Empty).Equals(addressstring1))
                     {
+                        LiveDataController.Instance.DeviceTypeCodeList[i].CompositeModelInfo = deploymentString;
                         break;
                     }
                 }
@@ -321,6 +322,7 @@ namespace VelvoLio.Shared.ViewModels.Misc
 
         void DisplayOnLoading()
         {
+            RefreshSensorList();
         }
         void DisplayAllSensors()
         {
@@ -346,6 +348,8 @@ namespace VelvoLio.Shared.ViewModels.Misc
             instrumentAndSensors.Clear();
             for (int i = 0; i < LiveDataController.Instance.DeviceTypeCodeList.Count; i++)
             {
+                LiveDataController.Instance.DeviceTypeCodeList[i].DisplayPort = GetPortNumberString(LiveDataController.Instance.DeviceTypeCodeList[i].Port);
+                instrumentAndSensors.Add(LiveDataController.Instance.DeviceTypeCodeList[i]);
             }
             InstrumentAndSensors = new List<AddressDataParamListModel>(instrumentAndSensors);
             InstrumentQCCOlor = (Color)Utility.Instance.GetQCScoreColor((QCValue)GetSummaryQC());

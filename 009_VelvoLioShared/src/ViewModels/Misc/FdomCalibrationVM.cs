@@ -44,6 +44,11 @@ namespace VelvoLio.Shared.ViewModels.Misc
         private event EventHandler sensorQCDataCodeHandlerQSU;
         private event EventHandler lastcalibrationDateHandler;
         private event EventHandler lastcalibrationDateHandlerQSU;
+        public FdomCalibrationVM()
+        {
+            DisplaySensorData();
+        }
+
         private Color finalQcColor;
         public Color FinalQCColor
         {
