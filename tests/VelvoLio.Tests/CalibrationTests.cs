@@ -37,7 +37,8 @@ namespace VelvoLio.Tests
             app.TapMenu("Calibration", "Sensor Reminder");
             var reminder = (CalibrateLandingPageViewModel)app.CurrentPage.BindingContext;
             Assert.True(app.RunUntil(() => reminder.DeviceDetails != null, 15));
-            Assert.Equal(new[] { HardwareType.Optical_DO, HardwareType.Turbidity }, reminder.DeviceDetails.Select(device => device.HardwareType));
+            Assert.Contains(reminder.DeviceDetails, device => device.HardwareType == HardwareType.Turbidity && device.SerialNumber == "19D054323");
+            Assert.Contains(reminder.DeviceDetails, device => device.HardwareType == HardwareType.Optical_DO);
             Assert.All(reminder.DeviceDetails, device => Assert.NotEmpty(device.CalibratableParameters));
         }
 
@@ -144,6 +145,11 @@ namespace VelvoLio.Tests
             wizard.AddAnotheCalPointCommand.Execute(null);
             Assert.True(app.RunUntil(() => wizard.DataStability2 == "Stable" && wizard.Temperature2 != null, 15));
             Assert.Equal("100.00", wizard.StandardValue2);
+            // A second standard in the bucket of the first is refused.
+            wizard.StandardValue2 = "0.5";
+            wizard.ApplyCommand.Execute(null);
+            Assert.True(app.RunUntil(() => app.Printed.Contains("alert: Warning | The standard value is not unique -> OK")));
+            wizard.StandardValue2 = "100.00";
             wizard.ApplyCommand.Execute(null);
             Assert.True(app.RunUntil(() => wizard.IsCompleteCalibPoint, 15));
             Assert.Equal(("0.00", "100.00"), (wizard.PostCalibrationValue1, wizard.PostCalibrationValue2));
