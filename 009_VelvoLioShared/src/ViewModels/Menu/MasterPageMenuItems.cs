@@ -73,6 +73,7 @@ namespace VelvoLio.Shared.ViewModels.Menu
                     Icon = "SiteMgmt",
                     SubMenuItems = siteManagementMenu,
                 },
+                new MenuHeader { Title = "Calibration", Icon = "Calibration", SubMenuItems = calibrationMenu },
                 new MenuHeader
                 {
                     Title = "Device Setting",
