@@ -129,6 +129,13 @@ namespace VelvoLio.Tests
             return driver;
         }
 
+        /// <summary>Ends the running app, if any, so that nothing it runs reaches the tests after it.</summary>
+        public static void EndRunning()
+        {
+            running?.End();
+            running = null;
+        }
+
         /// <summary>A later start (the first one signed up nobody), then the user taps the sonde that the scan lists
         /// and the app connects and shows the live data dashboard.</summary>
         public static AppDriver StartConnected()
@@ -207,7 +214,7 @@ namespace VelvoLio.Tests
         }
 
         /// <summary>What ending the app's process would undo, through the app's own code where it has a way: the
-        /// link is closed, popups close, the sonde leaves. The database connection has no such way (the next
+        /// pages disappear, a scan stops, the link is closed, popups close, the sonde leaves. The database connection has no such way (the next
         /// start must open the database of its own folders), so it is dropped by resetting the singleton.</summary>
         private void End()
         {
@@ -215,7 +222,12 @@ namespace VelvoLio.Tests
             bool ended = false;
             Device.BeginInvokeOnMainThread(async () =>
             {
-                CommunicationController.Instance.DisconnectDevice();
+                // The window goes: its pages disappear, which stops what they run (e.g. the live data timer).
+                Application.Current.MainPage = new ContentPage();
+                // A scan it left running stops (else the next start's scan only cancels it); the app's own
+                // disconnect, which also drops the live data state a new process would not have.
+                Android.Bluetooth.BluetoothAdapter.DefaultAdapter.CancelDiscovery();
+                LiveDataController.DisconnectDevice();
                 while (PopupNavigation.Instance.PopupStack.Count > 0)
                 {
                     await PopupNavigation.Instance.PopAsync();

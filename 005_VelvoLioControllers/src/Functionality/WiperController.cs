@@ -106,10 +106,11 @@ namespace VelvoLio.Controllers.Functionality
             if (responseModel.Response != null)
             {
                 // Setting cancellation here makes the next StartWiping tick stop the timer. The
-                // destination address is reset to 0 afterwards.
+                // destination address is reset to 0 afterwards, and the caller is told the status.
                 wiperStatus = (char)responseModel.Response;
                 cancellation = new CancellationTokenSource();//Initalizing for cancelling  this can be cancelled by timer
                 AddressHandler.Instance.SetDestinationAddress(0);
+                wiperImageChangeEvent?.Invoke(sender, e);
 
             }
         }

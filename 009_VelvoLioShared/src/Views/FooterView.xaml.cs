@@ -55,8 +55,9 @@ namespace VelvoLio.Shared.Views
                 return;
             }
 
-            // Disabling the view fires the DataTriggers, which grey all three icons until the view
-            // is enabled again.
+            // Read before the view is disabled: disabling fires the DataTriggers, which grey all
+            // three icons until the view is enabled again.
+            bool isStart = (ContinuousRecording.Source as FileImageSource).File == "continiousblue.png";
             self.IsEnabled = false;
 
             // Cleared only after the 1 second delay on start, so taps in that second are ignored
@@ -65,7 +66,7 @@ namespace VelvoLio.Shared.Views
 
             // The icon file is the only record of which state the button is in. Blue means start.
             // After a start it becomes StopRecording.png, so the next tap goes to the stop branch.
-            if ((ContinuousRecording.Source as FileImageSource).File == "continiousblue.png")
+            if (isStart)
             {
                 if (liveDataViewModel.ToastVisible && liveDataViewModel.RecordingText == "Wiping")
                 {
@@ -142,13 +143,15 @@ namespace VelvoLio.Shared.Views
                 return;
             }
 
+            // Read before the view is disabled, whose DataTrigger greys the icon.
+            bool isStart = (SinglePointRecording.Source as FileImageSource).File == "singlepointblue.png";
             self.IsEnabled = false;
 
             _isBusy = true;
 
             LiveDataViewModel liveDataViewModel = BindingContext as LiveDataViewModel;
 
-            if ((SinglePointRecording.Source as FileImageSource).File == "singlepointblue.png")
+            if (isStart)
             {
                 if (liveDataViewModel.ToastVisible && liveDataViewModel.RecordingText == "Wiping")
                 {

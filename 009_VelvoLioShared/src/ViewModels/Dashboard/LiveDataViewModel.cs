@@ -340,19 +340,21 @@ namespace VelvoLio.Shared.ViewModels.Dashboard
                 return false;
             }
             EnableWiper(false);
-            WiperController.Instance.StartWiper(OnWiperIntervalRead, sondeAddress);
+            WiperController.Instance.StartWiper(OnWiperStatus, sondeAddress);
             return true;
         }
 
         /// <summary>
-        /// Called with the wiping interval in seconds; the controller sends the start and the
-        /// status read on its next two 1 s ticks, so the wipe counts as done after both and the
-        /// interval.
+        /// Told the wiping interval reply (the wipe started), then the wiper status reply (var
+        /// 255), which ends the wipe.
         /// </summary>
-        private void OnWiperIntervalRead(object sender, EventArgs e)
+        private void OnWiperStatus(object sender, EventArgs e)
         {
-            int seconds = (e as GenericDataModel)?.Response as int? ?? 0;
-            Device.StartTimer(TimeSpan.FromSeconds(Math.Max(seconds, 0) + 2), () =>
+            if (!((e as GenericDataModel)?.Response is char))
+            {
+                return;
+            }
+            Device.BeginInvokeOnMainThread(() =>
             {
                 LiveDataController.Instance.IsBusy = false;
                 if (RecordingText == "Wiping & Recording")
@@ -365,7 +367,6 @@ namespace VelvoLio.Shared.ViewModels.Dashboard
                     ToastVisible = false;
                     EnableWiper(true);
                 }
-                return false;
             });
         }
 

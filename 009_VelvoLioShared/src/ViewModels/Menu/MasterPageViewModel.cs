@@ -347,14 +347,15 @@ namespace VelvoLio.Shared.ViewModels.Menu
         }
 
         /// <summary>
-        /// Refreshes only the two values that require awaiting the device. It sets the same busy
-        /// flag as the full refresh.
+        /// Refreshes only the two values that require awaiting the device. Live data pauses while
+        /// it runs.
         /// </summary>
         public async Task UpdateBatteryAndMemory()
         {
             LiveDataController.Instance.IsBusy = true;
             await UpdateBatteryStatus();
             await UpdateMemoryStatus();
+            LiveDataController.Instance.IsBusy = false;
         }
 
         #region Update Call properties
