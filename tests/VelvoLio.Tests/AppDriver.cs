@@ -130,6 +130,13 @@ namespace VelvoLio.Tests
             return driver;
         }
 
+        /// <summary>Ends the running app, if any, so that nothing it runs reaches the tests after it.</summary>
+        public static void EndRunning()
+        {
+            running?.End();
+            running = null;
+        }
+
         /// <summary>A later start (the first one signed up nobody), then the user taps the sonde that the scan lists
         /// and the app connects and shows the live data dashboard.</summary>
         public static AppDriver StartConnected(bool withAdapter = false)
@@ -148,14 +155,6 @@ namespace VelvoLio.Tests
                 throw new InvalidOperationException("The app did not connect:\n" + string.Join("\n", app.Printed));
             }
             return app;
-        }
-
-        /// <summary>Ends the running app, if any, as Android ends its process (e.g. so that a connected app left
-        /// by a test does not talk on the link of the tests after it).</summary>
-        public static void EndRunning()
-        {
-            running?.End();
-            running = null;
         }
 
         /// <summary>Calls a method by name, as the XAML or the platform would (e.g. a code-behind event handler).</summary>
@@ -241,16 +240,21 @@ namespace VelvoLio.Tests
         }
 
         /// <summary>What ending the app's process would undo, through the app's own code where it has a way: the
-        /// link is closed, popups close, the sonde leaves. The database connection has no such way (the next
-        /// start must open the database of its own folders), so it is dropped by resetting the singleton; nor has
-        /// the main loop's queue, so it is emptied.</summary>
+        /// pages disappear, a scan stops, the link is closed, popups close, the sonde leaves. The database connection
+        /// has no such way (the next start must open the database of its own folders), so it is dropped by resetting
+        /// the singleton; nor has the main loop's queue, so it is emptied.</summary>
         private void End()
         {
             StandInHost.Printed -= OnPrinted;
             bool ended = false;
             Device.BeginInvokeOnMainThread(async () =>
             {
-                CommunicationController.Instance.DisconnectDevice();
+                // The window goes: its pages disappear, which stops what they run (e.g. the live data timer).
+                Application.Current.MainPage = new ContentPage();
+                // A scan it left running stops (else the next start's scan only cancels it); the app's own
+                // disconnect, which also drops the live data state a new process would not have.
+                Android.Bluetooth.BluetoothAdapter.DefaultAdapter.CancelDiscovery();
+                LiveDataController.DisconnectDevice();
                 while (PopupNavigation.Instance.PopupStack.Count > 0)
                 {
                     await PopupNavigation.Instance.PopAsync();
@@ -258,9 +262,7 @@ namespace VelvoLio.Tests
                 ended = true;
             });
             RunUntil(() => ended);
-            // A scan it started ends, and what it had queued on the main loop (timers such as the live data
-            // reading, the scan's broadcasts) goes with it, as with an ended process.
-            Android.Bluetooth.BluetoothAdapter.DefaultAdapter.CancelDiscovery();
+            // What it had queued on the main loop (timers, the scan's broadcasts) goes with it, as with an ended process.
             Android.OS.Looper.MainLooper.Quit();
             Sonde?.GoOutOfRange();
             DBController.Instance.Dispose();
