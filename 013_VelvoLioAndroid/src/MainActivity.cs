@@ -1,10 +1,13 @@
 using Android.OS;
 using VelvoLio.AndroidBluetoothFramework.Database;
 using VelvoLio.AndroidBTFramework.Controller;
+using VelvoLio.Common;
 using VelvoLio.Controller;
+using VelvoLio.Controller.Functionality;
 using VelvoLio.Interface;
 using VelvoLio.Interfaces;
 using VelvoLio.Localization;
+using VelvoLio.Shared.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
@@ -12,6 +15,22 @@ namespace VelvoLio.Droid
 {
     public class MainActivity : FormsAppCompatActivity
     {
+        /// <summary>
+        /// Listens, once for the process, for a lost link (Bluetooth turned off or the device gone): the app forgets
+        /// the device, as a disconnect does, and tells the user. Not Application.Current, which VMBase.Disconnect
+        /// unsubscribes; the work waits for the main loop so that the live page hears the message too.
+        /// </summary>
+        private static readonly object interruptionListener = new object();
+
+        static MainActivity()
+        {
+            MessagingCenter.Subscribe<string>(interruptionListener, MessengerKeys.DEVICE_INTERRUPTED, deviceName => Device.BeginInvokeOnMainThread(() =>
+            {
+                new VMBase().Disconnect();
+                UIMessageController.DisplayAlert("Alert", string.Format(GenericConstants.DEVICE_INTERRUPTED_ALERT, deviceName), "OK");
+            }));
+        }
+
         /// <summary>
         /// The platform classes and the Bluetooth connection are in place before App is created:
         /// App's constructor sets the locale and its first page may reach CommunicationController.

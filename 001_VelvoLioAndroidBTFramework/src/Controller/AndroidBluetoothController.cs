@@ -471,14 +471,11 @@ namespace VelvoLio.AndroidBTFramework.Controller
                     btReceiver.Dispose();
                     btReceiver = null;
                 }
-                // The socket is closed and cleared only while it is still connected; a socket that
-                // has already dropped stays in btSocket.
-                if (btSocket.IsConnected)
-                {
-                    btSocket.Close();
-                    btSocket.Dispose();
-                    btSocket = null;
-                }
+                // The socket is closed and cleared also when its link has already dropped, so that
+                // no later read or write reopens it.
+                btSocket.Close();
+                btSocket.Dispose();
+                btSocket = null;
             }
             catch
             {

@@ -235,11 +235,12 @@ namespace VelvoLio.Controller
 
         /// <summary>
         /// Raised by the transport when Bluetooth goes off or the device drops the link; the sender
-        /// is the name it reports.
+        /// is the name it reports (the adapter's own when Bluetooth goes off), so the connected
+        /// device's name is reported when known.
         /// </summary>
         private void BluetoothTurnedOff(object sender, EventArgs e)
         {
-            OnLinkLost(sender as string);
+            OnLinkLost(connectedDeviceName ?? sender as string);
         }
 
         /// <summary>

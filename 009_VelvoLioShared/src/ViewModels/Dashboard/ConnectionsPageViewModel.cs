@@ -148,12 +148,13 @@ namespace VelvoLio.Shared.ViewModels.Dashboard
 
                 DeviceImage = GetDeviceImage();
 
+                // No device once a lost link has reset the state (the live page still offers this page).
                 AddressDataParamListModel device = ApplicationState.Instance.GetRootDevice();
                 DeviceTypeName = ApplicationState.Instance.RootDeviceTypeForDisplay().ToString();
-                SerialNumber = device.SerialNumber;
+                SerialNumber = device?.SerialNumber;
 
-                InstrumentID = device.InstrumentId;
-                FirmwareVersion = device.FirmwareVersion;
+                InstrumentID = device?.InstrumentId;
+                FirmwareVersion = device?.FirmwareVersion;
 
                 ExoInformation exoInformation = ExoInformation.Instance;
 
