@@ -23,6 +23,15 @@ namespace Android.Content
             return null;
         }
 
+        /// <summary>Stand-in only: the app's process ends; the receivers it registered go with it.</summary>
+        public static void DropReceivers()
+        {
+            lock (receivers)
+            {
+                receivers.Clear();
+            }
+        }
+
         public virtual void UnregisterReceiver(BroadcastReceiver receiver)
         {
             lock (receivers)

@@ -69,6 +69,16 @@ namespace Android.OS
             RunUntil(() => false, Timeout.InfiniteTimeSpan);
         }
 
+        /// <summary>Stand-in only: what ending the app's process does to its main loop: the pending posts and timers
+        /// are dropped.</summary>
+        public static void DropPending()
+        {
+            lock (mainLooper.queue)
+            {
+                mainLooper.queue.Clear();
+            }
+        }
+
         internal void Post(Action action, long delayMillis)
         {
             lock (queue)

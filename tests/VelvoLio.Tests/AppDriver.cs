@@ -149,6 +149,14 @@ namespace VelvoLio.Tests
             return app;
         }
 
+        /// <summary>Ends the running app (a test's last start), so that nothing it left running (a live page's
+        /// polling, a timer that background work still starts, e.g. after QCController's 2 s wait) reaches the tests
+        /// after it. A later start ends it again, harmlessly.</summary>
+        public static void EndRunning()
+        {
+            running?.End(settleSeconds: 3);
+        }
+
         /// <summary>Calls a method by name, as the XAML or the platform would (e.g. a code-behind event handler).</summary>
         public object Invoke(object target, string method, params object[] arguments)
         {
@@ -207,9 +215,10 @@ namespace VelvoLio.Tests
         }
 
         /// <summary>What ending the app's process would undo, through the app's own code where it has a way: the
-        /// link is closed, popups close, the sonde leaves. The database connection has no such way (the next
-        /// start must open the database of its own folders), so it is dropped by resetting the singleton.</summary>
-        private void End()
+        /// link is closed, popups close, the sonde leaves. The database connection has no such way (the next start must
+        /// open the database of its own folders), so it is dropped by resetting the singleton; nor have the main
+        /// loop's pending posts and timers (a live page's polling) and the broadcast receivers, which are dropped.</summary>
+        private void End(double settleSeconds = 0)
         {
             StandInHost.Printed -= OnPrinted;
             bool ended = false;
@@ -222,7 +231,11 @@ namespace VelvoLio.Tests
                 }
                 ended = true;
             });
-            RunUntil(() => ended);
+            // A scan still running is the adapter's, not the app's: it ends before the app's posts are dropped.
+            RunUntil(() => ended && !Android.Bluetooth.BluetoothAdapter.DefaultAdapter.IsDiscovering);
+            RunFor(settleSeconds);
+            Android.OS.Looper.DropPending();
+            Android.Content.Context.DropReceivers();
             Sonde?.GoOutOfRange();
             DBController.Instance.Dispose();
             typeof(DatabaseController).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);

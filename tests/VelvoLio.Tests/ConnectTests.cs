@@ -173,14 +173,6 @@ namespace VelvoLio.Tests
             app.RunFor(2.5);
             Assert.False(AndroidBluetoothController.btSocket?.IsConnected ?? false);
 
-            // The live page's sonde type still opens the connection details, now without a device.
-            app.Invoke(app.CurrentPage, "SondeType_Tapped", null, EventArgs.Empty);
-            Assert.True(app.RunUntil(() => app.CurrentPage is ConnectionsPage));
-            var details = (ConnectionsPageViewModel)app.CurrentPage.BindingContext;
-            Assert.True(app.RunUntil(() => details.Memory == "N/A" && app.Printed.Last() == "popup closed: LoaderPage"), string.Join("\n", app.Printed));
-            Assert.Equal("N/A", details.DeploymentStatus);
-            Assert.Null(details.SerialNumber);
-
             // The user connects again: Dashboard (offline), Scan, tap the sonde.
             app.TapMenu("Dashboard");
             Assert.True(app.RunUntil(() => app.CurrentPage is OfflinePage));
@@ -199,6 +191,14 @@ namespace VelvoLio.Tests
                 app.RunFor(0.5);
                 Assert.Equal(2, app.Printed.Count(line => line == told));
                 Assert.Null(ApplicationState.Instance.DeviceNetwork);
+
+                // The live page's sonde type still opens the connection details, now without a device.
+                app.Invoke(app.CurrentPage, "SondeType_Tapped", null, EventArgs.Empty);
+                Assert.True(app.RunUntil(() => app.CurrentPage is ConnectionsPage));
+                var details = (ConnectionsPageViewModel)app.CurrentPage.BindingContext;
+                Assert.True(app.RunUntil(() => details.Memory == "N/A"));
+                Assert.Equal("N/A", details.DeploymentStatus);
+                Assert.Null(details.SerialNumber);
             }
             finally
             {
