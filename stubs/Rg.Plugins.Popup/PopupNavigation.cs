@@ -35,7 +35,7 @@ namespace Rg.Plugins.Popup.Services
         /// <summary>Shows the popup over the app; it joins the app so its bindings and resources resolve.</summary>
         public Task PushAsync(PopupPage page, bool animate = true)
         {
-            return Device.InvokeOnMainThreadAsync(() =>
+            return OnMainThread(() =>
             {
                 popupStack.Add(page);
                 page.Parent = Application.Current;
@@ -47,7 +47,7 @@ namespace Rg.Plugins.Popup.Services
         /// <summary>Closes the topmost popup.</summary>
         public Task PopAsync(bool animate = true)
         {
-            return Device.InvokeOnMainThreadAsync(() =>
+            return OnMainThread(() =>
             {
                 if (popupStack.Count == 0)
                 {
@@ -59,6 +59,25 @@ namespace Rg.Plugins.Popup.Services
                 page.Parent = null;
                 StandInHost.Print("popup closed: " + page.GetType().Name);
             });
+        }
+
+        /// <summary>On the main thread the popup opens or closes at once, as a tap's handler sees it on a phone;
+        /// from another thread it is done on the main thread.</summary>
+        private static Task OnMainThread(Action action)
+        {
+            if (Device.IsInvokeRequired)
+            {
+                return Device.InvokeOnMainThreadAsync(action);
+            }
+            try
+            {
+                action();
+                return Task.CompletedTask;
+            }
+            catch (Exception e)
+            {
+                return Task.FromException(e);
+            }
         }
     }
 }

@@ -133,7 +133,7 @@ namespace VelvoLio.Tests
         /// <summary>Ends the running app, if any, so that nothing it runs reaches the tests after it.</summary>
         public static void EndRunning()
         {
-            running?.End();
+            running?.End(settleSeconds: 3);
             running = null;
         }
 
@@ -242,8 +242,9 @@ namespace VelvoLio.Tests
         /// <summary>What ending the app's process would undo, through the app's own code where it has a way: the
         /// pages disappear, a scan stops, the link is closed, popups close, the sonde leaves. The database connection
         /// has no such way (the next start must open the database of its own folders), so it is dropped by resetting
-        /// the singleton; nor has the main loop's queue, so it is emptied.</summary>
-        private void End()
+        /// the singleton; nor have the main loop's pending posts and timers (a live page's polling) and the broadcast
+        /// receivers, which are dropped.</summary>
+        private void End(double settleSeconds = 0)
         {
             StandInHost.Printed -= OnPrinted;
             bool ended = false;
@@ -261,9 +262,11 @@ namespace VelvoLio.Tests
                 }
                 ended = true;
             });
-            RunUntil(() => ended);
-            // What it had queued on the main loop (timers, the scan's broadcasts) goes with it, as with an ended process.
+            // A scan still running is the adapter's, not the app's: it ends before the app's posts are dropped.
+            RunUntil(() => ended && !Android.Bluetooth.BluetoothAdapter.DefaultAdapter.IsDiscovering);
+            RunFor(settleSeconds);
             Android.OS.Looper.MainLooper.Quit();
+            Android.Content.Context.DropReceivers();
             Sonde?.GoOutOfRange();
             DBController.Instance.Dispose();
             typeof(DatabaseController).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
