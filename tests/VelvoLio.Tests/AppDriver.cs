@@ -137,13 +137,27 @@ namespace VelvoLio.Tests
             running = null;
         }
 
-        /// <summary>A later start (the first one signed up nobody), then the user taps the sonde that the scan lists
-        /// and the app connects and shows the live data dashboard.</summary>
-        public static AppDriver StartConnected(bool withAdapter = false)
+        /// <summary>A later start (the first one signed up nobody): the master-detail shell shows the Bluetooth page.</summary>
+        public static AppDriver StartLater(bool sondeInRange = true, bool withAdapter = false)
         {
             var first = Start();
-            first.RunUntil(() => first.CurrentPage is SignUpPage);
-            var app = Start(keepFolders: true, withAdapter: withAdapter);
+            if (!first.RunUntil(() => first.CurrentPage is SignUpPage))
+            {
+                throw new InvalidOperationException("The first start showed no sign-up page:\n" + string.Join("\n", first.Printed));
+            }
+            var app = Start(keepFolders: true, sondeInRange: sondeInRange, withAdapter: withAdapter);
+            if (!app.RunUntil(() => app.CurrentPage is BluetoothConnectionPage))
+            {
+                throw new InvalidOperationException("The later start showed no Bluetooth page:\n" + string.Join("\n", app.Printed));
+            }
+            return app;
+        }
+
+        /// <summary>A later start, then the user taps the sonde that the scan lists and the app connects and shows
+        /// the live data dashboard.</summary>
+        public static AppDriver StartConnected(bool withAdapter = false)
+        {
+            var app = StartLater(withAdapter: withAdapter);
             var devices = () => ((app.CurrentPage as BluetoothConnectionPage)?.BindingContext as BluetoothConnectionPageViewModel)?.ListDeviceName;
             if (!app.RunUntil(() => devices()?.Count > 0))
             {

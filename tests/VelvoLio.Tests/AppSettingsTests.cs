@@ -22,7 +22,7 @@ namespace VelvoLio.Tests
         [Fact]
         public void GeneralSettingsAreShownChangedAndKeptForTheNextStart()
         {
-            var app = LaterStart();
+            var app = AppDriver.StartLater();
             var page = OpenAppSetting(app);
             var vm = (GeneralSettingPageViewModel)page.BindingContext;
             var pickers = new[] { AppDriver.Find<Picker>(page, p => p.ItemsSource == vm.DelimiterList), AppDriver.Find<Picker>(page, p => p.ItemsSource != vm.DelimiterList) };
@@ -34,7 +34,8 @@ namespace VelvoLio.Tests
             pickers[1].SelectedItem = "Without Header";
             AppDriver.Find<Switch>(page).IsToggled = true;
 
-            var next = LaterStart(keepFolders: true);
+            var next = AppDriver.Start(keepFolders: true);
+            Assert.True(next.RunUntil(() => next.CurrentPage is BluetoothConnectionPage), string.Join("\n", next.Printed));
             page = OpenAppSetting(next);
             vm = (GeneralSettingPageViewModel)page.BindingContext;
             Assert.Equal("TAB (\\t)", vm.SelectedCSVDelimitingChar);
@@ -92,7 +93,7 @@ namespace VelvoLio.Tests
         [Fact]
         public void ContactPageAndMenuCallAndEmailSupport()
         {
-            var app = LaterStart();
+            var app = AppDriver.StartLater();
             app.TapMenu("Dashboard");
             Assert.True(app.RunUntil(() => app.CurrentPage is OfflinePage));
             var offline = app.CurrentPage;
@@ -116,18 +117,6 @@ namespace VelvoLio.Tests
         private static string Outbox(AppDriver app)
         {
             return Path.Combine(app.AppData, "outbox");
-        }
-
-        private static AppDriver LaterStart(bool keepFolders = false)
-        {
-            if (!keepFolders)
-            {
-                var first = AppDriver.Start();
-                Assert.True(first.RunUntil(() => first.CurrentPage is SignUpPage));
-            }
-            var app = AppDriver.Start(keepFolders: true);
-            Assert.True(app.RunUntil(() => app.CurrentPage is BluetoothConnectionPage), string.Join("\n", app.Printed));
-            return app;
         }
 
         private static Page OpenAppSetting(AppDriver app)

@@ -245,12 +245,10 @@ namespace VelvoLio.Tests
             return app.RunUntil(() => (app.CurrentPage?.BindingContext as LiveDataViewModel)?.ListLiveData?.Count > 0, 20);
         }
 
-        /// <summary>A later start (the first one signed up nobody): the Bluetooth page's scan has listed the sonde.</summary>
+        /// <summary>A later start: the Bluetooth page's scan has listed the sonde.</summary>
         private static AppDriver StartLater()
         {
-            var first = AppDriver.Start();
-            first.RunUntil(() => first.CurrentPage is SignUpPage);
-            var app = AppDriver.Start(keepFolders: true);
+            var app = AppDriver.StartLater();
             Assert.True(app.RunUntil(() => ((app.CurrentPage as BluetoothConnectionPage)?.BindingContext as BluetoothConnectionPageViewModel)?.ListDeviceName.Count > 0));
             return app;
         }

@@ -196,9 +196,7 @@ namespace VelvoLio.Tests
         /// (which finds nothing) has ended, so it does not cut short the scan of the next start.</summary>
         private static AppDriver StartOffline()
         {
-            var first = AppDriver.Start();
-            first.RunUntil(() => first.CurrentPage is Shared.Pages.Login.SignUpPage);
-            var app = AppDriver.Start(keepFolders: true, sondeInRange: false);
+            var app = AppDriver.StartLater(sondeInRange: false);
             Assert.True(app.RunUntil(() => Application.Current.MainPage is MasterDetailPage && !Android.Bluetooth.BluetoothAdapter.DefaultAdapter.IsDiscovering));
             return app;
         }

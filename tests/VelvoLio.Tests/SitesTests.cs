@@ -22,7 +22,7 @@ namespace VelvoLio.Tests
         [Fact]
         public void CreateSiteSavesItsFieldsTheGpsLocationAndACameraPhoto()
         {
-            var app = StartLater();
+            var app = AppDriver.StartLater();
             var photo = Path.Combine(app.Folder, "photo.jpg");
             File.WriteAllBytes(photo, new byte[] { 1, 2, 3 });
             Environment.SetEnvironmentVariable("VELVOLIO_PHOTO", photo);
@@ -57,7 +57,7 @@ namespace VelvoLio.Tests
         [Fact]
         public void ANameAlreadyUsedIsRefusedWithItsMessage()
         {
-            var app = StartLater();
+            var app = AppDriver.StartLater();
             CreateSite(app, "River One", "by the bridge");
             app.TapMenu("Dashboard");
             Assert.True(app.RunUntil(() => app.CurrentPage is OfflinePage));
@@ -78,7 +78,7 @@ namespace VelvoLio.Tests
         [Fact]
         public void TheListShowsEachSitesDistanceFromHereAndDeletesTheSelectedOnes()
         {
-            var app = StartLater();
+            var app = AppDriver.StartLater();
             Environment.SetEnvironmentVariable("VELVOLIO_LOCATION", "47.5,8.25");
             CreateSite(app, "River One", "by the bridge");
             CreateSite(app, "Lake Two", "north shore");
@@ -107,7 +107,7 @@ namespace VelvoLio.Tests
         [Fact]
         public void SearchByNameAndDescriptionListsTheMatchesWithTheFilteredByText()
         {
-            var app = StartLater();
+            var app = AppDriver.StartLater();
             CreateSite(app, "River One", "by the bridge");
             CreateSite(app, "Lake Two", "north shore");
             CreateSite(app, "Lake Three", "south bridge");
@@ -135,7 +135,7 @@ namespace VelvoLio.Tests
         [Fact]
         public void DetailsEditWithThePictureRemovedThenDelete()
         {
-            var app = StartLater();
+            var app = AppDriver.StartLater();
             Environment.SetEnvironmentVariable("VELVOLIO_LOCATION", "47.5,8.25");
             var photo = Path.Combine(app.Folder, "photo.jpg");
             File.WriteAllBytes(photo, new byte[] { 1, 2, 3 });
@@ -178,7 +178,7 @@ namespace VelvoLio.Tests
         [Fact]
         public void TransferEmailsTheSelectedSitesAsJson()
         {
-            var app = StartLater();
+            var app = AppDriver.StartLater();
             CreateSite(app, "River One", "by the bridge");
             CreateSite(app, "Lake Two", "north shore");
             CreateSite(app, "Lake Three", "south bridge");
@@ -202,16 +202,6 @@ namespace VelvoLio.Tests
             Assert.StartsWith("To: field@example.org" + Environment.NewLine + "Subject: Sites" + Environment.NewLine + Environment.NewLine + "Two sites", text);
             var sent = JsonConvert.DeserializeObject<List<Site>>(text.Substring(text.IndexOf('[')));
             Assert.Equal(new[] { "River One|by the bridge", "Lake Three|south bridge" }, sent.Select(site => site.SiteName + "|" + site.SiteDescription));
-        }
-
-        /// <summary>A later start (the first one signed up nobody): the master-detail shell with its side menu.</summary>
-        private static AppDriver StartLater()
-        {
-            var first = AppDriver.Start();
-            Assert.True(first.RunUntil(() => first.CurrentPage is SignUpPage));
-            var app = AppDriver.Start(keepFolders: true);
-            Assert.True(app.RunUntil(() => app.CurrentPage is BluetoothConnectionPage));
-            return app;
         }
 
         /// <summary>Side menu › Create Site, fill in name and description, save; ends on the list of sites.</summary>

@@ -152,10 +152,7 @@ namespace VelvoLio.Tests
         [Fact]
         public void OfflineMenuItemsAndScanOpenTheirPages()
         {
-            var first = AppDriver.Start();
-            Assert.True(first.RunUntil(() => first.CurrentPage is SignUpPage));
-            var app = AppDriver.Start(keepFolders: true);
-            Assert.True(app.RunUntil(() => app.CurrentPage is BluetoothConnectionPage));
+            var app = AppDriver.StartLater();
             var expected = new[] { typeof(SiteManagementLandingPage), typeof(RecordedDataPage), typeof(CreateSitePage), typeof(AppSettingTabbedPage), typeof(ContactTALRARELPage) };
 
             for (int i = 0; i <= expected.Length; i++)
