@@ -6,7 +6,7 @@ using System.IO;
 using Android.App;
 using StandInSonde;
 using VelvoLio.Droid;
-using Xamarin.Forms.Platform.Android;
+using Xamarin.Essentials;
 
 namespace VelvoLio.Launcher
 {
@@ -24,7 +24,7 @@ namespace VelvoLio.Launcher
                 }
                 Environment.SetEnvironmentVariable(arg.Substring(2, equals - 2), arg.Substring(equals + 1));
             }
-            var home = Path.GetFullPath(StandInHost.Setting("VELVOLIO_APP_DATA", "./device/data"));
+            var home = FileSystem.AppDataDirectory;
             Directory.CreateDirectory(Path.Combine(home, "Documents"));
             Environment.SetEnvironmentVariable("HOME", home);
             Sonde.PutInRange();

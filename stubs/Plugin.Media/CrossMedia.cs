@@ -3,6 +3,7 @@
 using System.IO;
 using System.Threading.Tasks;
 using Plugin.Media.Abstractions;
+using Xamarin.Essentials;
 using Xamarin.Forms.Platform.Android;
 
 namespace Plugin.Media
@@ -56,7 +57,7 @@ namespace Plugin.Media
             {
                 return Task.FromResult<MediaFile>(null);
             }
-            var folder = Path.Combine(Path.GetFullPath(StandInHost.Setting("VELVOLIO_APP_DATA", "./device/data")), options.Directory ?? string.Empty);
+            var folder = Path.Combine(FileSystem.AppDataDirectory, options.Directory ?? string.Empty);
             Directory.CreateDirectory(folder);
             var path = Path.Combine(folder, options.Name ?? Path.GetFileName(photo));
             File.Copy(photo, path, true);

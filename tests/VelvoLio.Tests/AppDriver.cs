@@ -204,6 +204,22 @@ namespace VelvoLio.Tests
             return ((IElementController)root).LogicalChildren.Select(child => Find(child, match)).FirstOrDefault(view => view != null);
         }
 
+        /// <summary>Every view of type T under the page (or under the view, not counting it), in the order Find meets them.</summary>
+        public static IEnumerable<T> FindAll<T>(Element root) where T : Element
+        {
+            foreach (var child in ((IElementController)root).LogicalChildren)
+            {
+                if (child is T found)
+                {
+                    yield return found;
+                }
+                foreach (var inner in FindAll<T>(child))
+                {
+                    yield return inner;
+                }
+            }
+        }
+
         /// <summary>The user taps a header of the side menu, or a sub-item under it.</summary>
         public void TapMenu(string header, string subItem = null)
         {

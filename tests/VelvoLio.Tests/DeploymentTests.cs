@@ -31,7 +31,7 @@ namespace VelvoLio.Tests
             Assert.True(app.RunUntil(() => app.CurrentPage is BasicTemplatePage));
             var page = app.CurrentPage;
             var vm = (BasicTemplateViewModel)page.BindingContext;
-            var save = Find<Button>(page, b => b.Text == "Save");
+            var save = AppDriver.Find<Button>(page, b => b.Text == "Save");
             vm.TemplateName = "Lake";
             Assert.False(save.IsEnabled);
             vm.SelectedMinute = "15";
@@ -226,12 +226,6 @@ namespace VelvoLio.Tests
         private static void Seed(params CreateDeployTemplateModel[] templates)
         {
             DBController.Instance.SaveDeploymentTemplate(templates.ToList());
-        }
-
-        private static T Find<T>(Element root, Func<T, bool> match) where T : Element
-        {
-            return root is T found && match(found) ? found
-                : ((IElementController)root).LogicalChildren.Select(child => Find(child, match)).FirstOrDefault(child => child != null);
         }
     }
 }

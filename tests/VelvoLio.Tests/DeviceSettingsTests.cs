@@ -184,12 +184,7 @@ namespace VelvoLio.Tests
 
         private static Button SaveButton(DeviceDetailPage page)
         {
-            return Descendants(page).OfType<Button>().Single(button => button.Text == "Save");
-        }
-
-        private static IEnumerable<Element> Descendants(Element element)
-        {
-            return ((IElementController)element).LogicalChildren.SelectMany(child => new[] { child }.Concat(Descendants(child)));
+            return AppDriver.FindAll<Button>(page).Single(button => button.Text == "Save");
         }
     }
 }

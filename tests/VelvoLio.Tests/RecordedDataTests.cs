@@ -26,11 +26,6 @@ namespace VelvoLio.Tests
             return app;
         }
 
-        private static T Find<T>(Element element) where T : Element
-        {
-            return element as T ?? element.LogicalChildren.Select(Find<T>).FirstOrDefault(found => found != null);
-        }
-
         [Fact]
         public void RecordedFilesAreListedSelectedAndTheSelectedDeleted()
         {
@@ -110,7 +105,7 @@ namespace VelvoLio.Tests
 
             // The user drags Barometer below Temperature and Conductivity, and saves the order.
             list.ReOrder.Execute(null);
-            Find<DraggableListView>(page).MoveItem(0, 3);
+            AppDriver.Find<DraggableListView>(page).MoveItem(0, 3);
             app.Invoke(page, "OnSaveClick", null, EventArgs.Empty);
             Assert.True(app.RunUntil(() => list.IsGridVisible && app.CurrentPage == page && list.SelectedDataSet.Keys.ElementAt(3).StartsWith("Barometer")));
             Assert.Equal(new[] { "Battery", "Temperature", "Conductivity" }, list.SelectedDataSet.Keys.Take(3).Select(key => key.Split(' ')[0]));

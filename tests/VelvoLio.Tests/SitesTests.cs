@@ -89,7 +89,7 @@ namespace VelvoLio.Tests
             var vm = (SitesLandingPageViewModel)page.BindingContext;
             var cells = Cells(page);
 
-            Assert.Equal(new[] { "Distance: 6.91 miles ", "Distance: 6.91 miles " }, cells.Select(cell => Find<Label>(cell).ElementAt(1).Text));
+            Assert.Equal(new[] { "Distance: 6.91 miles ", "Distance: 6.91 miles " }, cells.Select(cell => AppDriver.FindAll<Label>(cell).ElementAt(1).Text));
 
             // Long press River One, tap Lake Two twice (selected, then not), delete.
             app.OnMainThread(() => vm.LongPressedCommand.Execute(vm.ListSites[0]));
@@ -220,22 +220,7 @@ namespace VelvoLio.Tests
         /// <summary>The rows of the page's list, made from its item template as the list's renderer makes them.</summary>
         private static List<View> Cells(Page page)
         {
-            return Find<ListView>(page).Single().TemplatedItems.Select(cell => ((ViewCell)cell).View).ToList();
-        }
-
-        private static IEnumerable<T> Find<T>(Element root) where T : Element
-        {
-            foreach (var child in ((IElementController)root).LogicalChildren)
-            {
-                if (child is T found)
-                {
-                    yield return found;
-                }
-                foreach (var inner in Find<T>(child))
-                {
-                    yield return inner;
-                }
-            }
+            return AppDriver.FindAll<ListView>(page).Single().TemplatedItems.Select(cell => ((ViewCell)cell).View).ToList();
         }
     }
 }

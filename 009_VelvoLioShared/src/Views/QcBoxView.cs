@@ -1,3 +1,4 @@
+using VelvoLio.Common;
 using VelvoLio.Models.Domain.Enums;
 using Xamarin.Forms;
 
@@ -9,32 +10,17 @@ namespace VelvoLio.Shared.Views
     public class QcBoxView : BoxView
     {
         public static readonly BindableProperty QCScoreProperty = BindableProperty.Create(nameof(QCScore), typeof(QCValue), typeof(QcBoxView), QCValue.Unknown,
-            propertyChanged: (b, o, n) => ((QcBoxView)b).Color = GetColor((QCValue)n));
+            propertyChanged: (b, o, n) => ((QcBoxView)b).Color = Utility.Instance.GetQCScoreColor((QCValue)n));
 
         public QcBoxView()
         {
-            Color = GetColor(QCScore);
+            Color = Utility.Instance.GetQCScoreColor(QCScore);
         }
 
         public QCValue QCScore
         {
             get => (QCValue)GetValue(QCScoreProperty);
             set => SetValue(QCScoreProperty, value);
-        }
-
-        private static Color GetColor(QCValue score)
-        {
-            switch (score)
-            {
-                case QCValue.Bad:
-                    return Color.Red;
-                case QCValue.OK:
-                    return Color.Orange;
-                case QCValue.Good:
-                    return Color.Green;
-                default:
-                    return Color.Transparent;
-            }
         }
     }
 }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using VelvoLio.CalibrationEngine.Utility;
 using VelvoLio.Common;
 using VelvoLio.Models.Domain.Common;
 using VelvoLio.Models.Domain.Enums;
@@ -112,7 +113,7 @@ namespace VelvoLio.Shared.ViewModels.DataModels
                 .Select(device => device.QcScore)
                 .Where(score => score == QCValue.Bad || score == QCValue.OK || score == QCValue.Good)
                 .ToList();
-            return scores.Any() ? scores.Min() : QCValue.Unknown;
+            return QCScoreUtility.GetDeviceQCScore(scores);
         }
 
         public SondeDeploymentStatus GetSondeDeploymentStatus()
