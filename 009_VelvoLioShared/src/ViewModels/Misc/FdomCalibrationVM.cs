@@ -77,6 +77,8 @@ namespace VelvoLio.Shared.ViewModels.Misc
             sensorQCDataCodeHandlerQSU += FdomCalibrationVM_sensorQCDataCodeHandlerQSU;
             lastcalibrationDateHandler += CalibrationViewModel_lastcalibrationDateHandler;
             lastcalibrationDateHandlerQSU += FdomCalibrationVM_lastcalibrationDateHandlerQSU;
+            // Built here rather than in a constructor, so RefreshCommand is null until
+            // DisplaySensorData has run.
             RefreshCommand = new Command(Refresh);
             // The four requests and the closing of the progress indicator run off the calling
             // thread. The property setters, and therefore the bound UI updates, are invoked from
