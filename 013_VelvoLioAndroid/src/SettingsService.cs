@@ -1,6 +1,7 @@
 using System.IO;
 using Android.App;
 using Android.Content;
+using Android.Locations;
 using VelvoLio.Interface;
 
 namespace VelvoLio.Droid
@@ -8,11 +9,12 @@ namespace VelvoLio.Droid
     public class SettingsService : ISettingsService
     {
         /// <summary>
-        /// The phone's location switch is taken as on; whether a fix comes is Geolocation's answer.
+        /// Whether the phone's GPS location provider is switched on.
         /// </summary>
         public bool IsGpsRunning()
         {
-            return true;
+            var locationManager = (LocationManager)Android.App.Application.Context.GetSystemService(Context.LocationService);
+            return locationManager.IsProviderEnabled(LocationManager.GpsProvider);
         }
 
         /// <summary>

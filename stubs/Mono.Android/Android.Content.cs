@@ -1,5 +1,5 @@
 // Stand-in for Android.Content: Context (with the broadcast registry and the app's assets), BroadcastReceiver,
-// Intent, IntentFilter and Res.AssetManager. A sent Intent is delivered to the matching receivers on the main loop.
+// Intent, IntentFilter and Res.AssetManager; of the system services, the location service alone. A sent Intent is delivered to the matching receivers on the main loop.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -12,7 +12,14 @@ namespace Android.Content
     {
         private static readonly List<Tuple<BroadcastReceiver, IntentFilter, Context>> receivers = new List<Tuple<BroadcastReceiver, IntentFilter, Context>>();
 
+        public const string LocationService = "location";
+
         public Res.AssetManager Assets { get; } = new Res.AssetManager();
+
+        public virtual Java.Lang.Object GetSystemService(string name)
+        {
+            return name == LocationService ? new Locations.LocationManager() : null;
+        }
 
         public virtual Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter)
         {

@@ -1,6 +1,6 @@
 // Stand-in for Xamarin.Forms.Platform.Android's Forms class and platform services: Forms.Init hands Xamarin.Forms
 // the main loop (BeginInvokeOnMainThread, StartTimer, animations), RuntimePlatform "Android", the phone idiom,
-// named font sizes and the system resources.
+// named font sizes and the system resources; the effects the app's assemblies export are registered.
 using System;
 using System.IO;
 using System.Linq;
@@ -26,6 +26,7 @@ namespace Xamarin.Forms
             Device.PlatformServices = new AndroidPlatformServices();
             Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.Register<ISystemResourcesProvider, SystemResourcesProvider>();
+            Registrar.RegisterAll(new Type[0]);
         }
 
         private sealed class AndroidPlatformServices : IPlatformServices

@@ -23,6 +23,13 @@ namespace Xamarin.Forms.Platform.Android
                 return named != null && buttons.Concat(new[] { cancel, destruction }).Contains(named) ? named : buttons.FirstOrDefault() ?? cancel;
             };
 
+        /// <summary>Stand-in only: the Android view of an element of a page shown, for the user to press (a list's
+        /// view holds its rows' views); null for an element not shown.</summary>
+        public static global::Android.Views.View ViewOf(Element element)
+        {
+            return StandInPlatform.ViewOf(element);
+        }
+
         public static void Print(string line)
         {
             Console.WriteLine(line);

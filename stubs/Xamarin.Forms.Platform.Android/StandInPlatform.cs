@@ -1,10 +1,15 @@
 // Stand-in for the part of the Android renderer that the app's code depends on (nothing is drawn): the pages shown
 // are printed and get Appearing/Disappearing (main page, navigation, modals, flyout detail, tabs), pages are
 // platform-enabled so that alerts and action sheets are sent, and those are printed and answered (StandInHost).
+// Each element of a page shown gets an Android view (a list's rows as the list makes them, all of them, as nothing
+// has a size) and the effects it carries are attached to that view.
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using Android.OS;
+using Android.Views;
 using Xamarin.Forms.Internals;
 
 namespace Xamarin.Forms.Platform.Android
@@ -14,6 +19,7 @@ namespace Xamarin.Forms.Platform.Android
         private static readonly object subscriber = new object();
         private static readonly Handler handler = new Handler(Looper.MainLooper);
         private static readonly HashSet<Page> visible = new HashSet<Page>();
+        private static readonly ConditionalWeakTable<Element, ViewGroup> views = new ConditionalWeakTable<Element, ViewGroup>();
         private static bool answering;
 
         /// <summary>LoadApplication: the app starts (OnStart) and its main page is shown, on the main loop.</summary>
@@ -117,9 +123,49 @@ namespace Xamarin.Forms.Platform.Android
             }
         }
 
+        /// <summary>The Android view of an element of a page shown, or null.</summary>
+        internal static global::Android.Views.View ViewOf(Element element)
+        {
+            return views.TryGetValue(element, out var view) ? view : null;
+        }
+
+        /// <summary>Gives the element and the elements in it, not counting pages, their Android views; a list makes
+        /// its rows, and makes them again when its items change.</summary>
+        private static void Render(Element element)
+        {
+            if (!views.TryGetValue(element, out _))
+            {
+                var view = new ViewGroup();
+                views.Add(element, view);
+                element.EffectControlProvider = new EffectControlProvider(view);
+                if (element is ListView list)
+                {
+                    ((INotifyCollectionChanged)list.TemplatedItems).CollectionChanged += (s, e) => handler.Post(() => MakeRows(list, view));
+                    MakeRows(list, view);
+                }
+            }
+            foreach (var child in ((IElementController)element).LogicalChildren.Where(child => !(child is Page)))
+            {
+                Render(child);
+            }
+        }
+
+        /// <summary>A list's Android view holds a row for each of its items, as its adapter makes the rows on screen;
+        /// a row's view is that of its cell's content.</summary>
+        private static void MakeRows(ListView list, ViewGroup view)
+        {
+            view.RemoveAllViews();
+            foreach (var cell in list.TemplatedItems.ToList())
+            {
+                Render(cell);
+                view.AddView(ViewOf((cell as ViewCell)?.View ?? (Element)cell));
+            }
+        }
+
         /// <summary>Marks a page and the pages in it as rendered, and follows their navigation.</summary>
         private static void Enable(Page page)
         {
+            handler.Post(() => Render(page));
             if (!page.IsPlatformEnabled)
             {
                 page.IsPlatformEnabled = true;
@@ -196,6 +242,22 @@ namespace Xamarin.Forms.Platform.Android
                 {
                     Show(shown);
                 }
+            }
+        }
+
+        /// <summary>Hands a platform effect the Android view of its element, as a renderer does.</summary>
+        private sealed class EffectControlProvider : IEffectControlProvider
+        {
+            private readonly ViewGroup view;
+
+            internal EffectControlProvider(ViewGroup view)
+            {
+                this.view = view;
+            }
+
+            public void RegisterEffect(Effect effect)
+            {
+                (effect as PlatformEffect)?.SetContainer(view);
             }
         }
 

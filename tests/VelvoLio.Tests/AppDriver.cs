@@ -220,6 +220,17 @@ namespace VelvoLio.Tests
             }
         }
 
+        /// <summary>The user taps (or long-presses) a row of the page's list: its Android view is pressed on the main thread.</summary>
+        public void Press(Page page, int row, bool longPress = false)
+        {
+            var rows = () => StandInHost.ViewOf(FindAll<ListView>(page).Single()) as Android.Views.ViewGroup;
+            if (!RunUntil(() => rows()?.ChildCount > row))
+            {
+                throw new InvalidOperationException($"Row {row} of the list is not on screen.");
+            }
+            OnMainThread(() => _ = longPress ? rows().GetChildAt(row).PerformLongClick() : rows().GetChildAt(row).PerformClick());
+        }
+
         /// <summary>The user taps a header of the side menu, or a sub-item under it.</summary>
         public void TapMenu(string header, string subItem = null)
         {

@@ -73,6 +73,7 @@ namespace VelvoLio.Tests
             Assert.True(app.RunUntil(() => Directory.Exists(records) && Directory.GetFiles(records).Length == 1));
             var record = File.ReadAllText(Directory.GetFiles(records).Single());
             Assert.Contains("Turbidity(FNU)", record);
+            Assert.Contains("Instrument Serial Number ......... 19A54320", record);
             Assert.Contains("Standard Value ................... 1010.00", record);
             app.Invoke(app.CurrentPage, "Report_Clicked", null, EventArgs.Empty);
             Assert.True(app.RunUntil(() => app.CurrentPage is CalibrationRecordView));

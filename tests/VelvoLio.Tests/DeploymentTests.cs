@@ -88,12 +88,13 @@ namespace VelvoLio.Tests
             var list = OpenList(app);
             var vm = (DeploymentTemplateListViewModel)list.BindingContext;
 
-            vm.LongPressedCommand.Execute(vm.ListDeploymentTemplate[1]);
+            app.Press(list, 1, longPress: true);
+            Assert.Equal((true, true), (vm.IsSelectionVisible, vm.ListDeploymentTemplate[1].IsSelected));
             app.Invoke(list, "DeleteTemplateEvent", null, EventArgs.Empty);
             Assert.True(app.RunUntil(() => vm.ListDeploymentTemplate.Count == 2));
             Assert.Equal(new[] { "Lake", "Pond" }, DBController.Instance.GetAllDeploymentTemplateList().Select(t => t.TemplateName));
 
-            vm.LongPressedCommand.Execute(vm.ListDeploymentTemplate[0]);
+            app.Press(list, 0, longPress: true);
             vm.SelectAllCommand.Execute(null);
             Assert.Equal(2, vm.SelectedCount);
             app.Invoke(list, "DeleteTemplateEvent", null, EventArgs.Empty);
@@ -174,7 +175,7 @@ namespace VelvoLio.Tests
             Seed(Template("Lake", "North Bank", "LK"), Template("River", "Ford", "RV"));
             var list = OpenList(app);
             var listVm = (DeploymentTemplateListViewModel)list.BindingContext;
-            listVm.LongPressedCommand.Execute(listVm.ListDeploymentTemplate[1]);
+            app.Press(list, 1, longPress: true);
             app.Invoke(list, "TransferTemplateEvent", null, EventArgs.Empty);
             Assert.True(app.RunUntil(() => app.CurrentPage is TransferPage));
             var vm = (TransferPageViewModel)app.CurrentPage.BindingContext;
@@ -211,8 +212,8 @@ namespace VelvoLio.Tests
         /// <summary>The user taps the template in the list; its BASIC tab opens in view mode.</summary>
         private static BasicTemplateViewModel OpenTemplate(AppDriver app, DeploymentTemplateList list, string name)
         {
-            var item = ((DeploymentTemplateListViewModel)list.BindingContext).ListDeploymentTemplate.Single(t => t.TemplateName == name);
-            app.Invoke(list, "ItemClicked", new Grid { BindingContext = item }, EventArgs.Empty);
+            var templates = ((DeploymentTemplateListViewModel)list.BindingContext).ListDeploymentTemplate;
+            app.Press(list, templates.IndexOf(templates.Single(t => t.TemplateName == name)));
             Assert.True(app.RunUntil(() => app.CurrentPage is BasicTemplatePage));
             return (BasicTemplateViewModel)app.CurrentPage.BindingContext;
         }

@@ -79,9 +79,8 @@ namespace VelvoLio.Tests
             var file = Assert.Single(transferBin.DownloadedBinFiles);
             Assert.DoesNotContain(app.Printed.Skip(before), line => line.StartsWith("alert:"));
             Assert.Equal((BinName, 1590), (file.FileName, file.FileSize));
-            transferBin.LongPressedCommand.Execute(file);
-            app.Invoke(page, "CheckChanged", null, EventArgs.Empty);
-            Assert.Equal((true, 1), (transferBin.IsSelectAll, transferBin.SelectedCount));
+            app.Press(page, 0, longPress: true);
+            Assert.True(app.RunUntil(() => (transferBin.IsSelectAll, transferBin.SelectedCount) == (true, 1)));
             app.Invoke(page, "SelectedTopBar_TransferEvent", null, EventArgs.Empty);
             Assert.True(app.RunUntil(() => app.CurrentPage is TransferPage));
 

@@ -15,39 +15,46 @@ namespace VelvoLio.Tests
     {
         private const string BinName = "EXO_19A054320_241213_100000.bin";
 
-        /// <summary>The sonde's file (of this many samples) imported, then Manage Recorded Data.</summary>
-        private static AppDriver Recorded(int samples = 10)
+        private const string CopyName = "EXO_19A054320_241214_100000.bin";
+
+        /// <summary>The sonde's file (of this many samples) imported, with a copy of it under CopyName if withCopy (a
+        /// second file put on the phone), then Manage Recorded Data.</summary>
+        private static AppDriver Recorded(int samples = 10, bool withCopy = false)
         {
             var app = AppDriver.StartConnected();
             app.Sonde.Relog(samples);
             Assert.Contains("Download complete", ImportTests.Download(app, ImportTests.OpenImport(app)));
+            var folder = Path.Combine(app.Storage, "Data Management");
+            if (withCopy)
+            {
+                File.Copy(Path.Combine(folder, BinName), Path.Combine(folder, CopyName));
+                File.Copy(Path.Combine(folder, BinName + ".csv"), Path.Combine(folder, CopyName + ".csv"));
+            }
             app.TapMenu("Data Management", "Manage Recorded Data");
-            Assert.True(app.RunUntil(() => (app.CurrentPage.BindingContext as RecordedDataPageViewModel)?.ListDeviceFileData?.Count > 0));
+            Assert.True(app.RunUntil(() => (app.CurrentPage.BindingContext as RecordedDataPageViewModel)?.ListDeviceFileData?.Count == (withCopy ? 2 : 1)));
             return app;
         }
 
         [Fact]
-        public void RecordedFilesAreListedSelectedAndTheSelectedDeleted()
+        public void ALongPressedFileIsSelectedAndDeletedAndTheOtherKept()
         {
-            var app = Recorded();
+            var app = Recorded(withCopy: true);
             var page = app.CurrentPage;
             var recorded = (RecordedDataPageViewModel)page.BindingContext;
-            var file = Assert.Single(recorded.ListDeviceFileData);
+            var file = recorded.ListDeviceFileData.Single(f => f.FileName == BinName);
             Assert.Equal((10, "North Bank", "12/13/2024  10:00:00 AM", "12/13/2024  12:15:00 PM"), (file.DataSetNumber, file.SiteName, file.StartTime, file.EndTime));
 
-            recorded.LongPressedCommand.Execute(file);
-            app.Invoke(page, "ItemClicked", new Grid { BindingContext = file }, EventArgs.Empty);
-            Assert.Equal((false, 0, false), (file.IsSelected, recorded.SelectedCount, recorded.IsSelectAll));
-            recorded.SelectAllCommand.Execute(null);
-            app.Invoke(page, "CheckChanged", null, EventArgs.Empty);
-            Assert.Equal((true, 1, true), (file.IsSelected, recorded.SelectedCount, recorded.IsSelectAll));
+            app.Press(page, recorded.ListDeviceFileData.IndexOf(file), longPress: true);
+            Assert.True(app.RunUntil(() => recorded.SelectedCount == 1));
+            Assert.Equal((true, true), (recorded.IsSelectionVisible, file.IsSelected));
             app.Invoke(page, "SelectedTopBar_DeleteEvent", null, EventArgs.Empty);
 
-            Assert.True(app.RunUntil(() => recorded.ListDeviceFileData.Count == 0));
+            Assert.True(app.RunUntil(() => recorded.ListDeviceFileData.Count == 1));
             Assert.Contains("alert: ALERT | Do you want to delete these files -> Yes", app.Printed);
-            Assert.Empty(Directory.GetFiles(Path.Combine(app.Storage, "Data Management")));
+            Assert.Equal(new[] { CopyName, CopyName + ".csv" }, Directory.GetFiles(Path.Combine(app.Storage, "Data Management")).Select(Path.GetFileName).Order());
             Assert.Null(DBController.Instance.GetExoFile(BinName));
             Assert.Null(DBController.Instance.GetBinDataHeader(BinName));
+            Assert.NotNull(DBController.Instance.GetExoFile(CopyName));
             Assert.False(recorded.IsSelectionVisible);
         }
 
@@ -92,8 +99,7 @@ namespace VelvoLio.Tests
         public void AFileIsViewedAsAPagedListReorderedAndAsAPagedGrid()
         {
             var app = Recorded(samples: 12);
-            var recorded = (RecordedDataPageViewModel)app.CurrentPage.BindingContext;
-            app.Invoke(app.CurrentPage, "ItemClicked", new Grid { BindingContext = recorded.ListDeviceFileData[0] }, EventArgs.Empty);
+            app.Press(app.CurrentPage, 0);
             Assert.True(app.RunUntil(() => app.CurrentPage is DataListViewPage));
             var page = app.CurrentPage;
             var list = (DataListViewModel)page.BindingContext;
@@ -127,8 +133,7 @@ namespace VelvoLio.Tests
         public void TheSelectedFilesAreEmailedWithThemAttached()
         {
             var app = Recorded();
-            var recorded = (RecordedDataPageViewModel)app.CurrentPage.BindingContext;
-            recorded.LongPressedCommand.Execute(recorded.ListDeviceFileData[0]);
+            app.Press(app.CurrentPage, 0, longPress: true);
             app.Invoke(app.CurrentPage, "SelectedTopBar_TransferEvent", null, EventArgs.Empty);
             Assert.True(app.RunUntil(() => app.CurrentPage is TransferPage));
             var transfer = (TransferPageViewModel)app.CurrentPage.BindingContext;

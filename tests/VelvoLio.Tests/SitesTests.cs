@@ -11,6 +11,7 @@ using VelvoLio.Shared.Pages.Site_Management;
 using VelvoLio.Shared.ViewModels.DataManagement;
 using VelvoLio.Shared.ViewModels.Login;
 using VelvoLio.Shared.ViewModels.SiteManagement;
+using VelvoLio.Shared.Views;
 using Xamarin.Forms;
 using Xunit;
 
@@ -30,9 +31,10 @@ namespace VelvoLio.Tests
             app.TapMenu("Site Management", "Create Site");
             Assert.True(app.RunUntil(() => app.CurrentPage is CreateSitePage));
             var vm = (CreateSiteViewModel)app.CurrentPage.BindingContext;
-            app.RunFor(0.2);
-
-            // The location was off when the page opened; the user turns it on before saving.
+            // The location is off when the page opens: the app says so and, accepted, opens the location settings;
+            // the user turns it on before saving.
+            var alert = "alert: Location | Location is turned off. Turn on location to add the site's latitude and longitude. -> Accept";
+            Assert.True(app.RunUntil(() => app.Printed.SkipWhile(line => line != alert).Contains("start activity: android.settings.LOCATION_SOURCE_SETTINGS")), string.Join("\n", app.Printed));
             Environment.SetEnvironmentVariable("VELVOLIO_LOCATION", "47.5,8.25");
             vm.SiteName = "River One";
             vm.SiteDescription = "by the bridge";
@@ -87,16 +89,17 @@ namespace VelvoLio.Tests
             Assert.True(app.RunUntil(() => app.CurrentPage is SiteManagementLandingPage));
             var page = app.CurrentPage;
             var vm = (SitesLandingPageViewModel)page.BindingContext;
-            var cells = Cells(page);
+            var selected = () => AppDriver.FindAll<Label>(AppDriver.Find<SelectedTopBar>(page)).Select(label => label.Text);
 
-            Assert.Equal(new[] { "Distance: 6.91 miles ", "Distance: 6.91 miles " }, cells.Select(cell => AppDriver.FindAll<Label>(cell).ElementAt(1).Text));
+            Assert.Equal(new[] { "Distance: 6.91 miles ", "Distance: 6.91 miles " }, Cells(page).Select(cell => AppDriver.FindAll<Label>(cell).ElementAt(1).Text));
 
-            // Long press River One, tap Lake Two twice (selected, then not), delete.
-            app.OnMainThread(() => vm.LongPressedCommand.Execute(vm.ListSites[0]));
-            Assert.Equal(1, vm.SelectedCount);
-            app.Invoke(page, "SiteItemTapped", cells[1], EventArgs.Empty);
-            Assert.Equal(2, vm.SelectedCount);
-            app.Invoke(page, "SiteItemTapped", cells[1], EventArgs.Empty);
+            // Long press River One (selection mode with it selected), Select all, tap Lake Two (not selected), delete.
+            app.Press(page, 0, longPress: true);
+            Assert.Equal((true, true, 1), (vm.IsSelectionVisible, vm.ListSites[0].IsSelected, vm.SelectedCount));
+            app.OnMainThread(() => vm.SelectAllCommand.Execute(null));
+            Assert.True(app.RunUntil(() => selected().Contains("2 Selected")));
+            app.Press(page, 1);
+            Assert.Equal((false, 1), (vm.ListSites[1].IsSelected, vm.SelectedCount));
             app.Invoke(page, "DeleteSiteEvent", null, EventArgs.Empty);
 
             Assert.True(app.RunUntil(() => vm.ListSites.Count == 1), string.Join("\n", app.Printed));
@@ -147,7 +150,7 @@ namespace VelvoLio.Tests
                 Assert.True(app.RunUntil(() => vm.SelectedImageSource == photo));
             });
             var landing = app.CurrentPage;
-            app.Invoke(landing, "SiteItemTapped", Cells(landing)[0], EventArgs.Empty);
+            app.Press(landing, 0);
             Assert.True(app.RunUntil(() => app.CurrentPage is SiteDetailsPage));
             var details = app.CurrentPage;
             var shown = (CreateSiteViewModel)details.BindingContext;
@@ -167,7 +170,7 @@ namespace VelvoLio.Tests
             Assert.Equal("under the bridge|deep|Site_DefaultPicture|47.5;8.25", $"{site.SiteDescription}|{site.CustomField2}|{site.SiteImage}|{site.SiteLocation}");
 
             landing = app.CurrentPage;
-            app.Invoke(landing, "SiteItemTapped", Cells(landing)[0], EventArgs.Empty);
+            app.Press(landing, 0);
             Assert.True(app.RunUntil(() => app.CurrentPage is SiteDetailsPage));
             app.Invoke(app.CurrentPage, "DeleteSite_Clicked", null, EventArgs.Empty);
             Assert.True(app.RunUntil(() => app.CurrentPage is SiteManagementLandingPage && app.CurrentPage != landing));
@@ -184,8 +187,8 @@ namespace VelvoLio.Tests
             CreateSite(app, "Lake Three", "south bridge");
             var page = app.CurrentPage;
             var vm = (SitesLandingPageViewModel)page.BindingContext;
-            app.OnMainThread(() => vm.LongPressedCommand.Execute(vm.ListSites.Single(site => site.SiteName == "River One")));
-            app.Invoke(page, "SiteItemTapped", Cells(page)[vm.ListSites.IndexOf(vm.ListSites.Single(site => site.SiteName == "Lake Three"))], EventArgs.Empty);
+            app.Press(page, vm.ListSites.IndexOf(vm.ListSites.Single(site => site.SiteName == "River One")), longPress: true);
+            app.Press(page, vm.ListSites.IndexOf(vm.ListSites.Single(site => site.SiteName == "Lake Three")));
             app.Invoke(page, "TransferSiteEvent", null, EventArgs.Empty);
             Assert.True(app.RunUntil(() => app.CurrentPage is TransferPage));
             var transfer = (TransferPageViewModel)app.CurrentPage.BindingContext;

@@ -40,9 +40,13 @@ namespace VelvoLio.Controllers.Functionality
 
         public string GetSondeSensorSerialNo()
         {
+            // The sonde is the device whose ListCode contains 41. With none, the result is empty.
             for (int i = 0; i < LiveDataController.Instance.DeviceTypeCodeList.Count; i++)
             {
-
+                if (LiveDataController.Instance.DeviceTypeCodeList[i].ListCode.Contains(41))
+                {
+                    return GetSerialNumberForDisplay(LiveDataController.Instance.DeviceTypeCodeList[i].Address);
+                }
             }
             return string.Empty;
         }

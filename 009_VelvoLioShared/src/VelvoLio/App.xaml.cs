@@ -32,6 +32,7 @@ namespace VelvoLio
         public App()
         {
             InitializeComponent();
+            AppDomain.CurrentDomain.UnhandledException += CurrentDomain_UnhandledException;
             Xamarin.Forms.DataGrid.DataGridComponent.Init();
             SetLocale(localeKey: "en");
             VersionTracking.Track();

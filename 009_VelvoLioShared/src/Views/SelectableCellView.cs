@@ -5,7 +5,9 @@ namespace VelvoLio.Shared.Views
 {
     /// <summary>
     /// Base of the list cells: text lines beside a check box shown in selection mode.
-    /// CheckChanged is raised only when the user ticks the box, not when IsSelected is set.
+    /// CheckChanged is raised whenever IsSelected changes, whoever changed it (the user's tick, a
+    /// long press, select all), on the main loop after the change, so that the page recounts the
+    /// selection once the command that changed it has finished.
     /// </summary>
     public abstract class SelectableCellView : ContentView
     {
@@ -31,7 +33,6 @@ namespace VelvoLio.Shared.Views
                     return;
                 }
                 IsSelected = e.Value;
-                CheckChanged?.Invoke(this, EventArgs.Empty);
             };
             Content = new StackLayout { Orientation = StackOrientation.Horizontal, Children = { Lines, checkBox } };
         }
@@ -71,6 +72,7 @@ namespace VelvoLio.Shared.Views
             isShowingSelection = true;
             checkBox.IsChecked = isSelected;
             isShowingSelection = false;
+            Device.BeginInvokeOnMainThread(() => CheckChanged?.Invoke(this, EventArgs.Empty));
         }
     }
 }

@@ -73,13 +73,22 @@ namespace VelvoLio.Shared.ViewModels.Menu
                     Icon = "SiteMgmt",
                     SubMenuItems = siteManagementMenu,
                 },
-                new MenuHeader { Title = "Calibration", Icon = "Calibration", SubMenuItems = calibrationMenu },
+                new MenuHeader
+                {
+                    Title = "Calibration",
+                    Icon = "Calibration",
+                    SubMenuItems = calibrationMenu,
+                },
                 new MenuHeader
                 {
                     Title = "Device Setting",
                     Icon = "Devicesetting",
                 },
-                new MenuHeader { Title = "Deployment", Icon = "Deployment" },
+                new MenuHeader
+                {
+                    Title = "Deployment",
+                    Icon = "Deployment",
+                },
                 new MenuHeader
                 {
                     Title = "App Setting",
