@@ -162,7 +162,8 @@ namespace Xamarin.Forms.Platform.Android
             }
         }
 
-        /// <summary>Marks a page and the pages in it as rendered, and follows their navigation.</summary>
+        /// <summary>Marks a page and the pages in it as rendered (their elements get their Android views on the main
+        /// loop), and follows their navigation.</summary>
         private static void Enable(Page page)
         {
             handler.Post(() => Render(page));
