@@ -1,5 +1,6 @@
 // Stand-in for Android.Content: Context (with the broadcast registry and the app's assets), BroadcastReceiver,
-// Intent, IntentFilter and Res.AssetManager; of the system services, the location service alone. A sent Intent is delivered to the matching receivers on the main loop.
+// Intent, IntentFilter and Res.AssetManager; of the system services, the location service alone. A sent Intent is
+// delivered to the matching receivers on the main loop.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -24,9 +24,9 @@ namespace VelvoLio.Tests
             var app = AppDriver.StartConnected();
             app.Sonde.Relog(samples);
             Assert.Contains("Download complete", ImportTests.Download(app, ImportTests.OpenImport(app)));
-            var folder = Path.Combine(app.Storage, "Data Management");
             if (withCopy)
             {
+                var folder = Path.Combine(app.Storage, "Data Management");
                 File.Copy(Path.Combine(folder, BinName), Path.Combine(folder, CopyName));
                 File.Copy(Path.Combine(folder, BinName + ".csv"), Path.Combine(folder, CopyName + ".csv"));
             }

@@ -43,9 +43,10 @@ namespace VelvoLio.Controllers.Functionality
             // The sonde is the device whose ListCode contains 41. With none, the result is empty.
             for (int i = 0; i < LiveDataController.Instance.DeviceTypeCodeList.Count; i++)
             {
-                if (LiveDataController.Instance.DeviceTypeCodeList[i].ListCode.Contains(41))
+                var device = LiveDataController.Instance.DeviceTypeCodeList[i];
+                if (device.ListCode.Contains(41))
                 {
-                    return GetSerialNumberForDisplay(LiveDataController.Instance.DeviceTypeCodeList[i].Address);
+                    return GetSerialNumberForDisplay(device.Address);
                 }
             }
             return string.Empty;
