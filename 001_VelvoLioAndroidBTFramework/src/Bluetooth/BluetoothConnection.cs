@@ -130,8 +130,8 @@ namespace VelvoLio.AndroidBTFramework.Bluetooth
         }
 
         /// <summary>
-        /// Drains all available data but returns only the last chunk read, so a reply split across
-        /// reads comes back as its last part only.
+        /// Drains all available data and returns every chunk read, joined in order, so a reply
+        /// split across reads comes back whole.
         /// </summary>
         public byte[] Read()
         {
@@ -150,8 +150,9 @@ namespace VelvoLio.AndroidBTFramework.Bluetooth
                         var bytesRead = AndroidBluetoothController.btSocket.InputStream.Read(buffer, 0, buffer.Length);
 
                         //Code to read below extra null bytes from end of packet is required since 1024 bytes are allocated everytime but complete packet is not being read. Remaining bytes shows null.
-                        newArr = new byte[bytesRead];
-                        Array.Copy(buffer, newArr, bytesRead);
+                        byte[] chunk = new byte[bytesRead];
+                        Array.Copy(buffer, chunk, bytesRead);
+                        newArr = newArr == null ? chunk : newArr.Concat(chunk).ToArray();
 
                     }
                     catch
@@ -217,7 +218,7 @@ namespace VelvoLio.AndroidBTFramework.Bluetooth
 
             int programmedCRC = requestPacket.Skip(17).Take(4).ToIntFromBigEndian();
 
-            if (requestPacket.Skip(17).Take(4).ToIntFromBigEndian() == programmedCRC)
+            if (data.Skip(17).Take(4).ToIntFromBigEndian() == programmedCRC)
             {
                 return true;
             }

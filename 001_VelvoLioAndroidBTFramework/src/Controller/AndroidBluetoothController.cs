@@ -136,7 +136,7 @@ namespace VelvoLio.AndroidBTFramework.Controller
                 btConnection.Write(request);
                 SondeStaticDetails.SondeCommLogList.Add("SW U :" + "-" + BitConverter.ToString(request));
                 System.Threading.Thread.Sleep(delayInMiliseconds);
-                // Read returns only the last chunk read, or null when nothing has arrived yet.
+                // Read returns every chunk that has arrived, joined, or null when nothing has arrived yet.
                 response = btConnection.Read()?.ToArray();
 
                 if (response != null)
