@@ -75,8 +75,8 @@ namespace VelvoLio.AndroidBTFramework.Controller
         }
 
         /// <summary>
-        /// The index refers to foundBTDevices, which is cleared at the start of every scan and
-        /// changes as discovery and bond events arrive.
+        /// The index refers to foundBTDevices, which is cleared when a scan starts discovery and
+        /// grows as devices are found; a finished bond updates its entry in place.
         /// </summary>
         public void PairBuetoothDevice(int index)
         {
@@ -212,7 +212,6 @@ namespace VelvoLio.AndroidBTFramework.Controller
             // scanning.
             DeviceIdentifier = deviceIdentifier;
             PairingKey = pairingKey;
-            foundBTDevices.Clear();
             btAdapter = BluetoothAdapter.DefaultAdapter;
 
             if (btAdapter is null)
@@ -291,10 +290,11 @@ namespace VelvoLio.AndroidBTFramework.Controller
                                 break;
                         }
                         break;
-                    // Any ACL disconnect is treated like Bluetooth going off while a socket
-                    // exists, which tears down the connection and notifies the UI.
+                    // An ACL disconnect of the socket's remote device is treated like Bluetooth
+                    // going off, which tears down the connection and notifies the UI.
                     case BluetoothDevice.ActionAclDisconnected:
-                        if (btSocket != null)
+                        var disconnectedDevice = (BluetoothDevice)intent.GetParcelableExtra(BluetoothDevice.ExtraDevice);
+                        if (btSocket != null && disconnectedDevice?.Address == btSocket.RemoteDevice.Address)
                         {
                             RaiseBluetoothTurnOffEvent(btSocket.RemoteDevice.Name);
                         }
@@ -401,9 +401,9 @@ namespace VelvoLio.AndroidBTFramework.Controller
             {
                 return;
             }
-            // Assumes DeviceIdentifier is set and lower-case, since the device name is lowered
-            // before the match.
-            if (e.Device.Name.ToLower().Contains(DeviceIdentifier))
+            // Assumes DeviceIdentifier is lower-case, since the device name is lowered
+            // before the match; a null identifier matches every named device.
+            if (DeviceIdentifier is null || e.Device.Name.ToLower().Contains(DeviceIdentifier))
             {
                 // Any earlier entry with the same address is removed before the add, so each
                 // address appears only once and the newest device object wins.
@@ -441,8 +441,12 @@ namespace VelvoLio.AndroidBTFramework.Controller
         {
             if (e.NewState == Bond.Bonded)
             {
-                // A device that has finished bonding is dropped from the found list.
-                foundBTDevices.Remove(e.Device);
+                // A device that has finished bonding is updated in place in the found list.
+                int bondedIndex = foundBTDevices.FindIndex(a => a.Address.Equals(e.Device.Address));
+                if (bondedIndex >= 0)
+                {
+                    foundBTDevices[bondedIndex] = e.Device;
+                }
             }
         }
 
