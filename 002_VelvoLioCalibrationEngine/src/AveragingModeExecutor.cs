@@ -25,12 +25,13 @@ namespace VelvoLio.CalibrationEngine
         }
 
         /// <summary>
-        /// Only allowed from None, so one executor runs at most one worker at a time. Start after a
-        /// completed Stop is allowed again, because Stop resets the state to None.
+        /// Only allowed from None or Canceled, so one executor runs at most one worker at a time. Start
+        /// after a completed Stop is allowed again, because Stop resets the state to None.
         /// </summary>
         public void Start(IList<IDeviceDetail> devices)
         {
-            if (averagingModeExecutorState != AveragingModeExecutorState.None)
+            if (averagingModeExecutorState != AveragingModeExecutorState.None
+                && averagingModeExecutorState != AveragingModeExecutorState.Canceled)
             {
                 throw new Exception("Process already started");
             }
@@ -48,6 +49,11 @@ namespace VelvoLio.CalibrationEngine
             if (averagingModeExecutorState == AveragingModeExecutorState.None)
             {
                 return false;
+            }
+            if (averagingModeExecutorState == AveragingModeExecutorState.Canceled)
+            {
+                averagingModeExecutorState = AveragingModeExecutorState.None;
+                return true;
             }
             // The worker reads this flag and answers with Canceled; Stop never ends the worker
             // itself.
@@ -85,7 +91,14 @@ namespace VelvoLio.CalibrationEngine
                 // repeating. A cancel is noticed within about half a second while waiting.
                 while (averagingModeExecutorState == AveragingModeExecutorState.Running)
                 {
-                    await RunCommands(commands);
+                    try
+                    {
+                        await RunCommands(commands);
+                    }
+                    catch (Exception)
+                    {
+                        // A failed send ends this round only; the next round tries again.
+                    }
                     // RunCommands moves CancelRequested to Cancelling when it stops partway
                     // through a round; that becomes Canceled here so Stop can finish.
                     if (averagingModeExecutorState == AveragingModeExecutorState.Cancelling)
