@@ -27,8 +27,8 @@ namespace VelvoLio.Commands.Common
                 counter++;
                 if (counter != 1) // To avoid Sequence Number
                 {
-                    // Indexes the whole frame, not the payload, as TemporaryParameterList does.
-                    bytes.Add(data[i]);
+                    // Indexes the payload, not the whole frame.
+                    bytes.Add(dataBytes[i]);
                 }
                 if (counter == 3)
                 {
