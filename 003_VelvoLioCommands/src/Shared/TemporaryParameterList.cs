@@ -27,9 +27,8 @@ namespace VelvoLio.Commands.Shared
                 counter++;
                 if (counter != 1) // To avoid Sequence Number
                 {
-                    // Indexes the whole frame, not the payload, so the code bytes come from the
-                    // frame header region.
-                    bytes.Add(data[i]);
+                    // Code bytes are read from the payload.
+                    bytes.Add(dataBytes[i]);
                 }
                 if (counter == 3)
                 {
