@@ -328,6 +328,10 @@ namespace VelvoLio.Common
                         lstSessions.Add(session);
                         break;
                     }
+                    else
+                    {
+                        index++;
+                    }
                 }
 
                 if (index == records.Count())

@@ -64,9 +64,13 @@ namespace VelvoLio.Tests
             typeRecord.AddRange(new byte[] { 0x31, 0xD4, 0x90, 0x21 });
             typeRecord.AddRange(Encoding.ASCII.GetBytes("PCB00001"));
             typeRecord.AddRange(new byte[] { 3, 14, 0, 3, 18, 0 });
+            // A data record of another session is passed over; the session goes on after it.
+            var otherSession = Sample(3, 23f, 523f);
+            otherSession[0] = 8;
             var file = Record(0, typeRecord, true)
                 .Concat(Record(1, Sample(0, 21.5f, 520.25f), true))
                 .Concat(Record(1, Sample(1, 22f, 521f), false))
+                .Concat(Record(1, otherSession, true))
                 .Concat(Record(1, Sample(2, 22.5f, 522f), true));
 
             BinaryFileInfo info = new BinaryFileParser("/Data Management/test.bin", new FileStub(file.ToArray())).Parse();
