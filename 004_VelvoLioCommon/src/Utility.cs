@@ -112,9 +112,8 @@ namespace VelvoLio.Common
             get
             {
                 sequence++;
-                // Convert.ToByte is checked, so once sequence passes 255 this getter throws
-                // OverflowException instead of wrapping. The first value returned is 1.
-                return Convert.ToByte(sequence);
+                // The value wraps from 255 back to 0. The first value returned is 1.
+                return unchecked((byte)sequence);
             }
         }
 
@@ -514,7 +513,7 @@ namespace VelvoLio.Common
             // Math.Round on decimal rounds halves to even, so 2.665 to 2 places gives 2.66 while
             // 2.675 gives 2.68. The format pads with zeros, so 1.5 with 3 decimals prints "1.500".
             // Infinite values cannot become a decimal and throw.
-            return Math.Round(decimal.Parse(valueToConvert.ToString(CultureInfo.InvariantCulture), NumberStyles.Any), numberOfDecimals).ToString(format);
+            return Math.Round(decimal.Parse(valueToConvert.ToString(CultureInfo.InvariantCulture), NumberStyles.Any, CultureInfo.InvariantCulture), numberOfDecimals).ToString(format);
         }
 
         /// <summary>
