@@ -132,13 +132,14 @@ namespace VelvoLio.Controllers.Database
             int count = 0;
             // All inserts commit as one batch. The count is the number of items walked, not the
             // rows Insert reported.
-            this.dbConnection.BeginTransaction();
-            foreach(T item in items)
+            this.dbConnection.RunInTransaction(() =>
             {
-                this.SaveItemNoLock<T>(item);
-                count++;
-            }
-            this.dbConnection.Commit();
+                foreach(T item in items)
+                {
+                    this.SaveItemNoLock<T>(item);
+                    count++;
+                }
+            });
             return count;
         }
         #endregion
