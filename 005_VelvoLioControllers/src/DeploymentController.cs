@@ -188,7 +188,7 @@ namespace VelvoLio.Controllers
         void deployment_get_template_handler(object sender, EventArgs e)
         {
             var response = (GenericDataModel)e;
-            if (response != null && !string.IsNullOrEmpty(response.Response.ToString()))
+            if (response != null && response.Response != null && !string.IsNullOrEmpty(response.Response.ToString()))
             {
                 switch (response.RequestPacket.Variable)
                 {
@@ -203,7 +203,7 @@ namespace VelvoLio.Controllers
                         break;
                     case (int)DeploymentTemplateVariables.LoggingInterval:
                         TimeSpan loggingIntervalTime = TimeSpan.FromSeconds(Convert.ToDouble((response.Response.ToString())));
-                        deployTemplateFromSonde.LoggingIntervalTime = string.Format("{0}.{1}.{2}.{3}", loggingIntervalTime.Hours,
+                        deployTemplateFromSonde.LoggingIntervalTime = string.Format("{0}:{1:D2}:{2:D2}.{3:D3}", loggingIntervalTime.Hours,
                             loggingIntervalTime.Minutes,
                             loggingIntervalTime.Seconds,
                             loggingIntervalTime.Milliseconds);
@@ -212,9 +212,9 @@ namespace VelvoLio.Controllers
                         deployTemplateFromSonde.UserName = response.Response.ToString();
                         break;
                     case (int)DeploymentTemplateVariables.AdditionalAverageTime:
-                        // Rendered as minutes.seconds, e.g. 75 → "1.15".
+                        // Rendered as minutes:seconds, e.g. 75 → "01:15".
                         TimeSpan timespanAverageTime = TimeSpan.FromSeconds(Convert.ToDouble((response.Response.ToString())));
-                        deployTemplateFromSonde.AdditionalAverageTime = string.Format("{0}.{1}", timespanAverageTime.Minutes,
+                        deployTemplateFromSonde.AdditionalAverageTime = string.Format("{0:D2}:{1:D2}", timespanAverageTime.Minutes,
                             timespanAverageTime.Seconds);
                         break;
                 }
