@@ -94,6 +94,8 @@ namespace VelvoLio.Tests
             Assert.Equal("00:00:03", vm.Interval);
             // Kept for the default user (nobody signed up).
             Assert.Equal("00:00:03", DBController.Instance.GetInterval(0));
+            // A user without a preference row gets the default interval.
+            Assert.Equal("00:00:01", DBController.Instance.GetInterval(99));
             int points = 0;
             var counter = new object();
             MessagingCenter.Subscribe<string>(counter, "LiveDataPoint", sender => points++);

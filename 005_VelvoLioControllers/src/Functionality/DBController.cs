@@ -311,7 +311,7 @@ namespace VelvoLio.Controllers.Functionality
 
         private string GetDefaultIntervalTime()
         {
-            string query = "Select * from DefaultPreference where PreferenceKey = IntervalTime";
+            string query = "Select * from DefaultPreference where PreferenceKey = 'IntervalTime'";
             // Throws NullReferenceException when DefaultPreference has no matching row.
             return DatabaseController.Instance.GetDataFromDB<DefaultPreference>(query).FirstOrDefault().PreferenceValue;
         }
