@@ -202,12 +202,13 @@ namespace VelvoLio.Shared.Helpers
         }
 
         /// <summary>
-        /// Reads each logged CSV, turns its rows into JSON arrays, joins them into one array and
+        /// Reads each logged CSV, turns its rows into JSON arrays, joins their rows into one list and
         /// returns one dictionary per row.
         /// </summary>
         public List<Dictionary<string, object>> GetCsvData(List<string> filePaths)
         {
             string completeRecord = string.Empty;
+            var allRows = new List<Dictionary<string, object>>();
             HashSet<string> keysToBeFiltered = new HashSet<string>
             {
                 "Date (MM/DD/YYYY)","Time (hh:mm:ss tt)","Time (Fract Sec)","Site Name"
@@ -256,17 +257,12 @@ namespace VelvoLio.Shared.Helpers
                     // GetRecords yields lazily, so the rows must be serialized here while the
                     // reader is still open.
                     var records = csv.GetRecords<dynamic>();
-                    completeRecord = completeRecord + JsonConvert.SerializeObject(records);
-                    // For every file but the last, "]" becomes ",", so "[a]" then "[b]" join as
-                    // "[a,[b]". The replace after the loop turns ",[" into "," to give "[a,b]".
-                    if (filePaths.Count > 1 && filePaths.IndexOf(filePath) != (filePaths.Count -1))
-                    {
-                        completeRecord = completeRecord.Replace("]", ",");
-                    }
+                    completeRecord = JsonConvert.SerializeObject(records);
+                    // Each file's rows are parsed on their own and added to the merged list.
+                    allRows.AddRange(JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(completeRecord));
                 }
             }
-            completeRecord = completeRecord.Replace(",[", ",");
-            return JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(completeRecord);
+            return allRows;
 
         }
     }
