@@ -47,6 +47,13 @@ namespace VelvoLio.Shared
 				gdLayover.IsVisible = false;
 				return;
             }
+			if (gdIntervalSelector.IsVisible)
+			{
+				gdIntervalSelector.IsVisible = false;
+				popupMenu.IsVisible = false;
+				gdLayover.IsVisible = false;
+				return;
+			}
 			// The popup and layover flip together so they stay in step. Tapping the layover calls
 			// this same method, which dismisses both.
 			popupMenu.IsVisible = !popupMenu.IsVisible;
