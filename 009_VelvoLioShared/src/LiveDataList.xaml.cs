@@ -37,7 +37,7 @@ namespace VelvoLio.Shared
             // Stop the running read before leaving the page.
             this.vmLiveData.CancelRead();
             this.Navigation.PopAsync();
-            return base.OnBackButtonPressed();
+            return true;
         }
 
         private void TapGestureRecognizer_Tapped(object sender, EventArgs e)
