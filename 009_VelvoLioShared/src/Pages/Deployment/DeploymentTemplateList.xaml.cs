@@ -150,7 +150,7 @@ namespace VelvoLio.Shared.Pages.Deployment
                 }
             }
 
-            if (!vm.IsTemplateAvailable)
+            if (!vm.IsTemplateAvailable && ToolbarItems.Count > 1)
             {
                 // Removes the Search item, which the constructor adds at index 1 after Create
                 // Template at index 0; this relies on that order once no templates remain.
