@@ -46,7 +46,7 @@ namespace VelvoLio.Shared.Pages
             viewModel.CheckSelectionChanged();
         }
 
-        protected override void OnAppearing()
+        protected override async void OnAppearing()
         {
             base.OnAppearing();
             // BindingContext must already be a SearchResultPageViewModel here; every handler below
@@ -63,7 +63,7 @@ namespace VelvoLio.Shared.Pages
             if (viewModel.IsProgressVisible)
             {
                 // The progress overlay is hidden only after a fixed one-second wait.
-                Thread.Sleep(1000);
+                await Task.Delay(1000);
                 viewModel.IsProgressVisible = false;
             }
         }
@@ -292,7 +292,8 @@ namespace VelvoLio.Shared.Pages
                         }
                         catch (Exception ex)
                         {
-
+                            await Utils.Instance.StopLoader();
+                            UIMessageController.DisplayCustomAlert("Unable to transfer files. Please contact tech support if problem persist.");
                         }
                     });
                 });
