@@ -104,7 +104,8 @@ namespace VelvoLio.Shared.ViewModels.App_Setting
                 UIMessageController.DisplayCustomAlert("Successfully added user");
                 GetAllUsers();
                 // Hides the add-user form again after a successful save.
-                CanAddUser = true;
+                CanAddUser = false;
+                UserDetail = new UserDetail();
             }
         }
 
