@@ -91,9 +91,9 @@ namespace VelvoLio.Shared.ViewModels.Calibration
         /// <returns></returns>
         private IEnumerable<IDeviceDetail> FilterSensors(IList<IDeviceDetail> devices)
         {
-            // A null list stays null and is passed on to the port update unchecked.
+            // A null list yields an empty sequence, so the port update has nothing to enumerate.
             if (devices == null)
-                return null;
+                return Enumerable.Empty<IDeviceDetail>();
             // Devices with null CalibratableParameters are dropped. A non-null but empty set is
             // kept.
             return devices.Where(p => p.CalibratableParameters != null);
