@@ -140,64 +140,70 @@ namespace VelvoLio.Shared.ViewModels.Dashboard
         private void FetchDeviceDetails()
         {
             Utils.Instance.StartLoader();
-            // Runs off the calling thread. The loader started above is stopped only after the last
-            // value is set.
+            // Runs off the calling thread. The loader started above is stopped after the last
+            // value is set, or when the fetch ends early.
             Task.Run(async () =>
             {
-                LiveDataController.Instance.IsBusy = true;
-
-                DeviceImage = GetDeviceImage();
-
-                // No device once a lost link has reset the state (the live page still offers this page).
-                AddressDataParamListModel device = ApplicationState.Instance.GetRootDevice();
-                DeviceTypeName = ApplicationState.Instance.RootDeviceTypeForDisplay().ToString();
-                SerialNumber = device?.SerialNumber;
-
-                InstrumentID = device?.InstrumentId;
-                FirmwareVersion = device?.FirmwareVersion;
-
-                ExoInformation exoInformation = ExoInformation.Instance;
-
-                string batteryPercentage = await exoInformation.GetBatteryCapacity();
-                // A reading of "87" displays as "87%".
-                BatteryPercentage = string.Format("{0}{1}", batteryPercentage, "%");
-
-                SetBatteryImage(batteryPercentage);
-
-                QCStatus = Utils.Instance.GetQcScoreIcon(ApplicationState.Instance.GetQcForDevices());
-                // Root devices that are not sondes are never queried and keep IDLE, so they show
-                // N/A.
-                SondeDeploymentStatus deploymentStatus = SondeDeploymentStatus.IDLE;
-
-                if (ApplicationState.Instance.IsSondeRootDevice())
+                try
                 {
-                    deploymentStatus = ApplicationState.Instance.GetSondeDeploymentStatus();
+                    LiveDataController.Instance.IsBusy = true;
+
+                    DeviceImage = GetDeviceImage();
+
+                    // No device once a lost link has reset the state (the live page still offers this page).
+                    AddressDataParamListModel device = ApplicationState.Instance.GetRootDevice();
+                    DeviceTypeName = ApplicationState.Instance.RootDeviceTypeForDisplay().ToString();
+                    SerialNumber = device?.SerialNumber;
+
+                    InstrumentID = device?.InstrumentId;
+                    FirmwareVersion = device?.FirmwareVersion;
+
+                    ExoInformation exoInformation = ExoInformation.Instance;
+
+                    string batteryPercentage = await exoInformation.GetBatteryCapacity();
+                    // A reading of "87" displays as "87%".
+                    BatteryPercentage = string.Format("{0}{1}", batteryPercentage, "%");
+
+                    SetBatteryImage(batteryPercentage);
+
+                    QCStatus = Utils.Instance.GetQcScoreIcon(ApplicationState.Instance.GetQcForDevices());
+                    // Root devices that are not sondes are never queried and keep IDLE, so they show
+                    // N/A.
+                    SondeDeploymentStatus deploymentStatus = SondeDeploymentStatus.IDLE;
+
+                    if (ApplicationState.Instance.IsSondeRootDevice())
+                    {
+                        deploymentStatus = ApplicationState.Instance.GetSondeDeploymentStatus();
+                    }
+
+                    DeploymentStatus = deploymentStatus == SondeDeploymentStatus.IDLE ? constStringNA : deploymentStatus.ToString();
+
+                    DeployedIcon = Utils.Instance.GetDeployedIcon(deploymentStatus);
+
+                    // Memory is read only from a sonde and otherwise stays N/A. A reading of "42"
+                    // displays as "42%".
+                    string memory = constStringNA;
+
+                    if (ApplicationState.Instance.IsSondeRootDevice())
+                    {
+                        memory = await exoInformation.GetMemoryPercentage();
+                    }
+                    if (memory == constStringNA || memory == null)
+                    {
+                        Memory = constStringNA;
+                    }
+                    else
+                    {
+                        Memory = string.Concat(memory, "%");
+                    }
+                    // Receives the raw value, which may be null or "N/A", rather than the text with
+                    // the percent sign.
+                    SetMemorySatus(memory);
                 }
-
-                DeploymentStatus = deploymentStatus == SondeDeploymentStatus.IDLE ? constStringNA : deploymentStatus.ToString();
-
-                DeployedIcon = Utils.Instance.GetDeployedIcon(deploymentStatus);
-
-                // Memory is read only from a sonde and otherwise stays N/A. A reading of "42"
-                // displays as "42%".
-                string memory = constStringNA;
-
-                if (ApplicationState.Instance.IsSondeRootDevice())
+                finally
                 {
-                    memory = await exoInformation.GetMemoryPercentage();
+                    Utils.Instance.StopLoader();
                 }
-                if (memory == constStringNA || memory == null)
-                {
-                    Memory = constStringNA;
-                }
-                else
-                {
-                    Memory = string.Concat(memory, "%");
-                }
-                // Receives the raw value, which may be null or "N/A", rather than the text with
-                // the percent sign.
-                SetMemorySatus(memory);
-                Utils.Instance.StopLoader();
 
             });
 
