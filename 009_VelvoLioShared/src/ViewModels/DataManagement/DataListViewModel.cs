@@ -396,11 +396,6 @@ namespace VelvoLio.Shared.ViewModels.DataManagement
                         {
                             resValue = DynamicCollection[dynamicUnitIndex][dynamicResistivityKey];
                         }
-                        // dynamicUnitIndex advances once per code-93 key, not once per row. It
-                        // tracks the row index only while each row holds exactly one code-93
-                        // column.
-                        dynamicUnitIndex++;
-
                         if (!string.IsNullOrEmpty(resValue.ToString()))
                         {
                             // float.Parse uses the current culture. A reading that is not a number
@@ -458,6 +453,8 @@ namespace VelvoLio.Shared.ViewModels.DataManagement
                         });
                     }
                 }
+                // dynamicUnitIndex advances once per row, so it stays the row index.
+                dynamicUnitIndex++;
             }
             // From here FinalCollection and FilteredCollection are the same list, so clearing one
             // in SaveNewColumnOrder clears the other.

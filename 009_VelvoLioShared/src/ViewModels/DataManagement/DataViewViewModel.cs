@@ -311,7 +311,6 @@ namespace VelvoLio.Shared.ViewModels.DataManagement
                             {
                                 rdgvaluesfromCsv = AllMergedCSVJsonList[i][conductivityKey];
                             }
-                            i++;
 
                             // An empty conductivity value leaves the resistivity cell as it was
                             // read.
@@ -363,6 +362,7 @@ namespace VelvoLio.Shared.ViewModels.DataManagement
                         }
                     }
                 }
+                i++;
             }
         }
 
