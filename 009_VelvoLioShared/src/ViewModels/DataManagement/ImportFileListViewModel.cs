@@ -117,9 +117,17 @@ namespace VelvoLio.Shared.ViewModels.DataManagement
             // The file listing runs on a background task and is not awaited, so the constructor
             // returns while the busy indicator stays on. GetBinFiles turns it off when it
             // finishes.
-            Task.Run(() =>
+            Task.Run(async () =>
             {
-                GetBinFiles();
+                try
+                {
+                    await GetBinFiles();
+                }
+                catch (Exception)
+                {
+                    IsProgressVisible = false;
+                    UIMessageController.DisplayCustomAlert("No files available in device.");
+                }
             });
         }
 
