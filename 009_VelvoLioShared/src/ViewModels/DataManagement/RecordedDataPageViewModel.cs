@@ -100,14 +100,18 @@ namespace VelvoLio.Shared.ViewModels.DataManagement
             // Kept in a field so UpdateListItemSource can refuse to build the list until the scan
             // has completed.
             _fetchRecordedDataTask = GetFilesFromDownload();
-            await _fetchRecordedDataTask.ConfigureAwait(false);
             // The continuation runs even if the scan faulted, so the loader is stopped in that
             // case too.
             await _fetchRecordedDataTask.ContinueWith(async t =>
             {
+                if (t.IsFaulted)
+                {
+                    var message = t.Exception.GetBaseException().Message;
+                    Device.BeginInvokeOnMainThread(() => DependencyService.Get<IMessage>().ShowToastMessage(message));
+                }
                 await UpdateListItemSource();
                 await Utils.Instance.StopLoader();
-            });
+            }).Unwrap();
         }
         private async Task GetFilesFromDownload()
         {
@@ -172,7 +176,11 @@ namespace VelvoLio.Shared.ViewModels.DataManagement
                 var listCsvFile = Array.FindAll(allfilesPath, x => x.EndsWith(".csv", StringComparison.OrdinalIgnoreCase) && x.StartsWith(filePath, StringComparison.OrdinalIgnoreCase));
                 foreach (var fileCSV in listCsvFile)
                 {
-                    list.Add(GetExoDataFromCsv(fileCSV, fileName));
+                    var exoFileFromCsv = GetExoDataFromCsv(fileCSV, fileName);
+                    if (exoFileFromCsv != null)
+                    {
+                        list.Add(exoFileFromCsv);
+                    }
                 }
                 // Several companions are merged: sample counts summed, serial numbers joined, and
                 // paths joined with commas. The start comes from the first file and the end from
