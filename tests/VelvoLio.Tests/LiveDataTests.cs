@@ -13,6 +13,7 @@ using VelvoLio.Shared.Pages;
 using VelvoLio.Shared.Pages.Dashboard;
 using VelvoLio.Shared.ViewModels.Dashboard;
 using VelvoLio.Shared.ViewModels.DataManagement;
+using VelvoLio.Shared.ViewModels.DataModels;
 using VelvoLio.Shared.ViewModels.Menu;
 using VelvoLio.Shared.Views;
 using Xamarin.Forms;
@@ -186,6 +187,25 @@ namespace VelvoLio.Tests
             Assert.True(app.RunUntil(() => recorded.ListDeviceFileData?.Count == 2 && app.CurrentPage is RecordedDataPage));
             Assert.Equal(new[] { 1, recording.Length - 8 }, recorded.ListDeviceFileData.Select(f => f.DataSetNumber).OrderBy(n => n));
             Assert.All(recorded.ListDeviceFileData, f => Assert.Equal(("South Bank", "MySonde"), (f.SiteName, f.InstrumentName)));
+        }
+
+        [Fact]
+        public void RecordedNumbersKeepTheirDecimalPointOnAPhoneThatWritesDecimalCommas()
+        {
+            var phoneCulture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var reading = new LiveDataModel { ParamCode = 18, PrimaryUnit = "μs/cm", RawValue = 520.25f, ParamValue = 520.25f };
+                var records = Enumerable.Repeat(new ExportDataModel { SelectedLake = "North Bank", LiveDataModels = new List<LiveDataModel> { reading } }, 2).ToList();
+                var lines = new ExportDataToCSV().GetHeaderAndDataAsText(records).Split(Environment.NewLine);
+                Assert.Equal(",,,MEAN VALUE:,520.2500", lines[3]);
+                Assert.Equal(",,,North Bank,520.25", lines.Last());
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = phoneCulture;
+            }
         }
 
         [Fact]

@@ -398,9 +398,9 @@ namespace VelvoLio.Shared.ViewModels.DataManagement
                         }
                         if (!string.IsNullOrEmpty(resValue.ToString()))
                         {
-                            // float.Parse uses the current culture. A reading that is not a number
-                            // in that culture throws FormatException.
-                            var convertedValue = UnitConversionUtility.Instance.ConvertResistivity(float.Parse(resValue.ToString()), userSelectedUnitParam.SelectedUnit);
+                            // float.Parse uses the invariant culture the export writes. A reading
+                            // that is not a number throws FormatException.
+                            var convertedValue = UnitConversionUtility.Instance.ConvertResistivity(float.Parse(resValue.ToString(), CultureInfo.InvariantCulture), userSelectedUnitParam.SelectedUnit);
 
                             // NaN or infinity is stored as an empty string rather than a number.
                             if (float.IsNaN(convertedValue) || float.IsInfinity(convertedValue))
@@ -419,13 +419,13 @@ namespace VelvoLio.Shared.ViewModels.DataManagement
                     {
                         if (value != null && !string.IsNullOrEmpty(value.ToString()))
                         {
-                            if (float.IsNaN(float.Parse(value.ToString())) || float.IsInfinity(float.Parse(value.ToString())))
+                            if (float.IsNaN(float.Parse(value.ToString(), CultureInfo.InvariantCulture)) || float.IsInfinity(float.Parse(value.ToString(), CultureInfo.InvariantCulture)))
                             {
                                 collection[newKey] = unitType;
                             }
                             else
                             {
-                                unitType = Utility.Instance.GetRoundedFloatValue(float.Parse(value.ToString()), UnitConversionUtility.Instance.GetNumberOfDecimalsPointForSensorParameter(userSelectedUnitParam.ParameterCode, float.Parse(value.ToString()), userSelectedUnitParam.SelectedUnit));
+                                unitType = Utility.Instance.GetRoundedFloatValue(float.Parse(value.ToString(), CultureInfo.InvariantCulture), UnitConversionUtility.Instance.GetNumberOfDecimalsPointForSensorParameter(userSelectedUnitParam.ParameterCode, float.Parse(value.ToString(), CultureInfo.InvariantCulture), userSelectedUnitParam.SelectedUnit));
                                 collection[newKey] = unitType;
                             }
                         }
@@ -434,7 +434,7 @@ namespace VelvoLio.Shared.ViewModels.DataManagement
                     {
                         // Converts from the unit written in the header (rootUnit) to the unit the
                         // user selected.
-                        unitType = Utility.Instance.GetConvertedParameterValue(userSelectedUnitParam.ParameterCode, rootUnit, unit, float.Parse(value.ToString()));
+                        unitType = Utility.Instance.GetConvertedParameterValue(userSelectedUnitParam.ParameterCode, rootUnit, unit, float.Parse(value.ToString(), CultureInfo.InvariantCulture));
                         collection[newKey] = unitType;
                     }
 

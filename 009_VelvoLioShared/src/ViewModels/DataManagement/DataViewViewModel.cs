@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Windows.Input;
 using Xamarin.Forms;
@@ -317,9 +318,9 @@ namespace VelvoLio.Shared.ViewModels.DataManagement
                             if (!string.IsNullOrEmpty(rdgvaluesfromCsv.ToString()))
                             {
                                 // A value that is not numeric makes float.Parse throw. It is
-                                // parsed with the current culture.
+                                // parsed with the invariant culture the export writes.
                                 float resistivityValue = UnitConversionUtility.Instance.ConvertResistivity
-                                    (float.Parse(rdgvaluesfromCsv.ToString()), param.SelectedUnit);
+                                    (float.Parse(rdgvaluesfromCsv.ToString(), CultureInfo.InvariantCulture), param.SelectedUnit);
 
                                 // A NaN or infinite result is shown as an empty cell instead of a
                                 // number.
@@ -340,14 +341,14 @@ namespace VelvoLio.Shared.ViewModels.DataManagement
                             // Codes 97 and 98 are only rounded, never converted to another unit.
                             if (trnOrRDGvaluesFromCsv != null && !string.IsNullOrEmpty(trnOrRDGvaluesFromCsv.ToString()))
                             {
-                                if (float.IsNaN(float.Parse(trnOrRDGvaluesFromCsv.ToString())) || float.IsInfinity(float.Parse(trnOrRDGvaluesFromCsv.ToString())))
+                                if (float.IsNaN(float.Parse(trnOrRDGvaluesFromCsv.ToString(), CultureInfo.InvariantCulture)) || float.IsInfinity(float.Parse(trnOrRDGvaluesFromCsv.ToString(), CultureInfo.InvariantCulture)))
                                 {
                                     d[key] = string.Empty;
                                     continue;
                                 }
 
-                                temp = Utility.Instance.GetRoundedFloatValue(float.Parse(trnOrRDGvaluesFromCsv.ToString()),
-                                                            UnitConversionUtility.Instance.GetNumberOfDecimalsPointForSensorParameter(param.ParameterCode, float.Parse(trnOrRDGvaluesFromCsv.ToString()), param.SelectedUnit));
+                                temp = Utility.Instance.GetRoundedFloatValue(float.Parse(trnOrRDGvaluesFromCsv.ToString(), CultureInfo.InvariantCulture),
+                                                            UnitConversionUtility.Instance.GetNumberOfDecimalsPointForSensorParameter(param.ParameterCode, float.Parse(trnOrRDGvaluesFromCsv.ToString(), CultureInfo.InvariantCulture), param.SelectedUnit));
 
                                 d[key] = temp;
                             }
@@ -356,7 +357,7 @@ namespace VelvoLio.Shared.ViewModels.DataManagement
                         {
                             // Other parameters are converted from the unit in the CSV header to
                             // the unit chosen for display.
-                            temp = Utility.Instance.GetConvertedParameterValue(param.ParameterCode, rootUnit, unit, float.Parse(trnOrRDGvaluesFromCsv.ToString()));
+                            temp = Utility.Instance.GetConvertedParameterValue(param.ParameterCode, rootUnit, unit, float.Parse(trnOrRDGvaluesFromCsv.ToString(), CultureInfo.InvariantCulture));
                             d[key] = temp;
 
                         }

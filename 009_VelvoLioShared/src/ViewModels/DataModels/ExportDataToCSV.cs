@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
@@ -50,7 +51,7 @@ namespace VelvoLio.Shared.ViewModels.DataModels
                             + "," + eachData.SelectedLake;
                 foreach (var eachLiveData in eachData.LiveDataModels)
                 {
-                    data = data + "," + eachLiveData.RawValue.ToString();
+                    data = data + "," + eachLiveData.RawValue.ToString(CultureInfo.InvariantCulture);
                 }
 
                 fileData.AppendLine(data);
@@ -93,10 +94,10 @@ namespace VelvoLio.Shared.ViewModels.DataModels
                         {
                             //Calculating the mean value from the live data models.
                             double sum = 0;
-                            // Assumes every record's LiveDataModels is non-null; a null one throws
-                            // here even though the column loop checked only the first record.
+                            // A record whose LiveDataModels is null yields a null entry here,
+                            // which the loops below skip.
                             var allData =
-                                liveData.Select(x => x.LiveDataModels.Where(t => t.ParamCode == eachParam.ParamCode)
+                                liveData.Select(x => x.LiveDataModels?.Where(t => t.ParamCode == eachParam.ParamCode)
                                     .ToList()).ToList();
 
                             foreach (var item in allData)
@@ -111,7 +112,7 @@ namespace VelvoLio.Shared.ViewModels.DataModels
                             // parameter, which then act as zero-free gaps. Example: values 2 and 4
                             // plus one record without the parameter give 6 / 3 = 2.
                             double mean = sum / allData.Count;
-                            meanValueRow = meanValueRow + "," + mean.ToString("0.0000");
+                            meanValueRow = meanValueRow + "," + mean.ToString("0.0000", CultureInfo.InvariantCulture);
 
                             //Calculating the SD
                             double sumOfSquaresOfDifferences = 0;
@@ -137,7 +138,7 @@ namespace VelvoLio.Shared.ViewModels.DataModels
                         {
                             // For a single-point save the first record's own value stands in for
                             // the mean.
-                            meanValueRow = meanValueRow + "," + eachParam.ParamValue;
+                            meanValueRow = meanValueRow + "," + eachParam.ParamValue.ToString(CultureInfo.InvariantCulture);
                             sdValueRow += ",0";
                         }
                     }
@@ -191,7 +192,7 @@ namespace VelvoLio.Shared.ViewModels.DataModels
                     {
                         foreach (var eachLiveData in eachData.LiveDataModels)
                         {
-                            data = data + "," + eachLiveData.RawValue.ToString();
+                            data = data + "," + eachLiveData.RawValue.ToString(CultureInfo.InvariantCulture);
                         }
                     }
 
