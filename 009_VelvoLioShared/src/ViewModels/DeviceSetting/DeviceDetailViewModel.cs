@@ -763,8 +763,11 @@ namespace VelvoLio.Shared.ViewModels.DeviceSetting
                             // The format has to match the one used in GetDeviceSettings:
                             // MM-dd-yyyy plus 12-hour hh:mm:ss with AM/PM under the invariant
                             // culture. For example, "03-07-2021 02:05:09 PM". Text in any other
-                            // shape makes ParseExact throw.
-                            ExogoSettings.EXOCurrentTime = DateTime.ParseExact(dateTime, "MM-dd-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture);
+                            // shape keeps the time read from the device.
+                            if (DateTime.TryParseExact(dateTime, "MM-dd-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime exoDateTime))
+                            {
+                                ExogoSettings.EXOCurrentTime = exoDateTime;
+                            }
                             result = await ExoGoSettingsController.SetExoGoSettings(ExogoSettings, DeviceSettingInfo);
                             if (result)
                             {
@@ -834,8 +837,11 @@ namespace VelvoLio.Shared.ViewModels.DeviceSetting
                             SondeSettings.InstrumentID = SondeID;
                             string dateTime = SondeDate + " " + SondeTime;
                             // Same round-trip format as ExoDate/ExoTime. A reformatted date or
-                            // time throws here.
-                            SondeSettings.SondeDateTime = DateTime.ParseExact(dateTime, "MM-dd-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture);
+                            // time keeps the time read from the device.
+                            if (DateTime.TryParseExact(dateTime, "MM-dd-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime sondeDateTime))
+                            {
+                                SondeSettings.SondeDateTime = sondeDateTime;
+                            }
 
                             result = await SondeSettingsController.SetSondeSettings(SondeSettings, DeviceSettingInfo);
                             if (result)
