@@ -87,6 +87,8 @@ namespace VelvoLio.Shared.ViewModels.Misc
 
         volatile private bool isCalibraionActive;
 
+        volatile private bool isViewClosed;
+
         #region Commands
 
         public System.Windows.Input.ICommand CalcelCommand { get; set; }
@@ -281,9 +283,21 @@ namespace VelvoLio.Shared.ViewModels.Misc
 
                  // The new calibration is set up before point 1 starts polling and before
                  // averaging mode starts being disabled.
+                 if (isViewClosed)
+                 {
+                     return;
+                 }
+
                  calibController.SetNewCalibration();
                  this.StartCalibPoint1();
                  isCalibraionActive = true;
+
+                 if (isViewClosed)
+                 {
+                     applyCalibPointClicked = true;
+                     isCalibraionActive = false;
+                     return;
+                 }
 
                  this.StartThreadForAveragingMode();
                  IsProgressVisible = false;
@@ -808,6 +822,7 @@ namespace VelvoLio.Shared.ViewModels.Misc
         /// </summary>
         private void Close()
         {
+            isViewClosed = true;
             applyCalibPointClicked = true;
             isCalibraionActive = false;
             this.CloseView?.Invoke();
@@ -989,11 +1004,18 @@ namespace VelvoLio.Shared.ViewModels.Misc
         }
 
         /// <summary>
-        /// This method uses First on the CalibPoint 1 and CalibPoint 2 entries. It assumes the list
-        /// holds both, which CheckStandardValueInRange has only confirmed when it returned true.
+        /// This method uses First on the CalibPoint 1 and CalibPoint 2 entries. When the list is
+        /// missing or lacks either entry, the message is shown without ranges.
         /// </summary>
         private string GetStandardValueNotInRangeMessage()
         {
+            if (standardValuesRange == null
+                || !standardValuesRange.Any(a => a.CalibPoint == 1)
+                || !standardValuesRange.Any(a => a.CalibPoint == 2))
+            {
+                return "Standard value is outside of acceptable range";
+            }
+
             var sensorCalibrationPoint1 = standardValuesRange.First(a => a.CalibPoint == 1);
 
             var sensorCalibrationPoint2 = standardValuesRange.First(a => a.CalibPoint == 2);
@@ -1472,12 +1494,20 @@ namespace VelvoLio.Shared.ViewModels.Misc
                 Thread.Sleep(1000);
                 calibController.SetCalibrationTime(DateTime.UtcNow);
 
+                qcScore = null;
                 calibController.GetQcScore(qcScoreHandler);
+                int retrycount = 0;
+                while (qcScore == null && retrycount != 3)
+                {
+                    retrycount++;
+                    calibController.GetQcScore(qcScoreHandler);
+                    Thread.Sleep(800);
+                }
 
                 commonController.EnableDoAveragingModeForCalibration();
 
-                // qcScore is filled by QcScoreData. If that handler has not run by this point, the
-                // message shows null or the score from an earlier read.
+                // qcScore is filled by QcScoreData. If that handler has not run after the retries,
+                // the message shows an empty score.
                 UIMessageController.DisplayCustomAlert("Calibration Complete with QC Score '" + qcScore + "'");
 
                 this.IsAddCalibPoint = false;
