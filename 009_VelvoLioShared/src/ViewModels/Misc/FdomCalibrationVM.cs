@@ -80,15 +80,14 @@ namespace VelvoLio.Shared.ViewModels.Misc
             // Built here rather than in a constructor, so RefreshCommand is null until
             // DisplaySensorData has run.
             RefreshCommand = new Command(Refresh);
-            // The four requests and the closing of the progress indicator run off the calling
-            // thread. The property setters, and therefore the bound UI updates, are invoked from
-            // that worker thread.
+            // The four requests run off the calling thread. Bound property updates are posted
+            // back to the main thread.
             Task.Run(
             () =>
             {
                 GetSensorQC();
                 GetLastCalibration();
-                IsProgressVisible = false;
+                Device.BeginInvokeOnMainThread(() => IsProgressVisible = false);
             }
             );
         }
@@ -108,7 +107,7 @@ namespace VelvoLio.Shared.ViewModels.Misc
             {
                 QCModel QCModel = genericDataModel.Response as QCModel;
                 this.qcValue2 = (QCValue)QCModel.QCScore;
-                FinalQCColor = (Color)Utility.Instance.GetQCScoreColor(Utility.Instance.GetConsolidateQC(this.qcValue1, this.qcValue2));
+                Device.BeginInvokeOnMainThread(() => FinalQCColor = (Color)Utility.Instance.GetQCScoreColor(Utility.Instance.GetConsolidateQC(this.qcValue1, this.qcValue2)));
             }
         }
 
@@ -123,7 +122,7 @@ namespace VelvoLio.Shared.ViewModels.Misc
             {
                 QCModel QCModel = genericDataModel.Response as QCModel;
                 this.qcValue1 = (QCValue)QCModel.QCScore;
-                FinalQCColor = (Color)Utility.Instance.GetQCScoreColor(Utility.Instance.GetConsolidateQC(this.qcValue1, this.qcValue2));
+                Device.BeginInvokeOnMainThread(() => FinalQCColor = (Color)Utility.Instance.GetQCScoreColor(Utility.Instance.GetConsolidateQC(this.qcValue1, this.qcValue2)));
             }
         }
 
@@ -142,14 +141,20 @@ namespace VelvoLio.Shared.ViewModels.Misc
                 {
                     // Any date in year 1970 counts as factory state. Factory reset is then
                     // disabled, because the sensor is already at factory calibration.
-                    LastCalibration = "<Factory Calibrated>";
-                    FactoryResetEnabled = false;
+                    Device.BeginInvokeOnMainThread(() =>
+                    {
+                        LastCalibration = "<Factory Calibrated>";
+                        FactoryResetEnabled = false;
+                    });
                 }
                 else
                 {
                     // The "g" format gives a short date and time in the current culture.
-                    LastCalibration = calibrationDate.ToString("g");
-                    FactoryResetEnabled = true;
+                    Device.BeginInvokeOnMainThread(() =>
+                    {
+                        LastCalibration = calibrationDate.ToString("g");
+                        FactoryResetEnabled = true;
+                    });
                 }
             }
         }
@@ -166,15 +171,21 @@ namespace VelvoLio.Shared.ViewModels.Misc
                 // Default date will indicate Factory Calibration was done
                 if (calibrationDate.Year == 1970)
                 {
-                    LastCalibrationQSU = "<Factory Calibrated>";
-                    FactoryResetEnabledQSU = false;
+                    Device.BeginInvokeOnMainThread(() =>
+                    {
+                        LastCalibrationQSU = "<Factory Calibrated>";
+                        FactoryResetEnabledQSU = false;
+                    });
                 }
                 else
                 {
                     // Unlike the Updownlooker handler, this shows the raw response text rather
                     // than the parsed date reformatted with "g".
-                    LastCalibrationQSU = genericDataModel.Response.ToString();
-                    FactoryResetEnabledQSU = true;
+                    Device.BeginInvokeOnMainThread(() =>
+                    {
+                        LastCalibrationQSU = genericDataModel.Response.ToString();
+                        FactoryResetEnabledQSU = true;
+                    });
                 }
             }
         }
@@ -325,7 +336,7 @@ namespace VelvoLio.Shared.ViewModels.Misc
                 FdomCalibrationController.Instance.DoFactoryReset(null, fdomParam);
                 GetSensorQC();
                 GetLastCalibration();
-                IsProgressVisible = false;
+                Device.BeginInvokeOnMainThread(() => IsProgressVisible = false);
             });
         }
 
@@ -340,7 +351,7 @@ namespace VelvoLio.Shared.ViewModels.Misc
             {
                 GetSensorQC();
                 GetLastCalibration();
-                IsProgressVisible = false;
+                Device.BeginInvokeOnMainThread(() => IsProgressVisible = false);
             });
         }
     }
