@@ -163,6 +163,28 @@ namespace VelvoLio.Tests
         }
 
         [Fact]
+        public void TheFdomWizardWritesEachPointToTheBucketItsStandardFallsIn()
+        {
+            var app = Connected();
+            var fdom = app.Sonde.Modules[4];
+            OpenSensorPage(app, HardwareType.fDOM);
+            app.Invoke(app.CurrentPage, "RfuCalibrate_Clicked", null, EventArgs.Empty);
+            var wizard = (FdomCalibrationViewModel)app.CurrentPage.BindingContext;
+            Assert.True(app.RunUntil(() => wizard.DataStability1 == "Stable" && wizard.Temperature1 != null && !wizard.IsProgressVisible, 15));
+            // The first standard falls in the second range, so the second point goes to the first bucket.
+            wizard.StandardValue1 = "100.00";
+            wizard.ApplyCommand.Execute(null);
+            Assert.True(app.RunUntil(() => wizard.IsAddCalibPoint, 15));
+            Assert.Equal(new byte[] { 1 }, app.Sonde.Register(fdom, 0, 46, 7));
+            wizard.AddAnotheCalPointCommand.Execute(null);
+            Assert.True(app.RunUntil(() => wizard.DataStability2 == "Stable" && wizard.Temperature2 != null, 15));
+            Assert.Equal("0.00", wizard.StandardValue2);
+            wizard.ApplyCommand.Execute(null);
+            Assert.True(app.RunUntil(() => wizard.IsCompleteCalibPoint, 15));
+            Assert.Equal(new byte[] { 0 }, app.Sonde.Register(fdom, 0, 46, 7));
+        }
+
+        [Fact]
         public void CancellingAWizardClosesItAndEnablesAveragingWithoutCalibrating()
         {
             var app = Connected();

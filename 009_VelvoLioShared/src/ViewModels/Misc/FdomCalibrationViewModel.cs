@@ -886,8 +886,8 @@ namespace VelvoLio.Shared.ViewModels.Misc
             }
 
             logService.Log("Step1 Start");
-            // Point 1's bucket comes from the range its standard value falls in; point 2 always
-            // uses bucket 1.
+            // Each point's bucket comes from the range its standard value falls in; point 2 uses
+            // the same mapping.
             var bucketNumber = GetBucketNumber(standardValue);
 
             var bucketInputs = new List<byte> {bucketNumber};
@@ -958,8 +958,7 @@ namespace VelvoLio.Shared.ViewModels.Misc
         }
 
         /// <summary>
-        /// Mirrors ApplyStep1Changes, except the bucket is fixed at 1 and the buttons then offer
-        /// only Complete.
+        /// Mirrors ApplyStep1Changes, except the buttons then offer only Complete.
         /// </summary>
         private void ApplyStep2Changes()
         {
@@ -979,8 +978,8 @@ namespace VelvoLio.Shared.ViewModels.Misc
             }
 
             logService.Log("Step2 Start");
-            // Point 2 always writes to bucket 1, whatever bucket its standard value maps to.
-            var bucketInputs = new List<byte> {0x01};
+            // Point 2 writes to the bucket its standard value maps to.
+            var bucketInputs = new List<byte> {GetBucketNumber(standardValue)};
             var calibInputs = standardValue.ToBytesBigEndian().ToList();
             var temperatureBytes = temperature.ToBytesBigEndian();
 
@@ -1218,9 +1217,19 @@ namespace VelvoLio.Shared.ViewModels.Misc
 
             fdomCalibrationViewController.SetCalibrationTime(elapsedTimeBytes);
             fdomCalibrationViewController.GetCoefficeintsData(coeffiecientsHandler);
-            // The QC request is not awaited here; the alert below shows whatever qcScore holds
-            // when it runs, which may still be empty if the handler has not fired yet.
+            // The score is cleared and the request repeated up to three times, 300 ms apart, until
+            // the handler stores a fresh score, so the alert below shows the score for this
+            // calibration.
+            qcScore = null;
             fdomCalibrationViewController.GetQcScore(qcScoreHandler);           
+            int retrycount = 0;
+            while (qcScore == null && retrycount != 3)
+            {
+                retrycount++;
+                Thread.Sleep(300);
+                if (qcScore == null)
+                    fdomCalibrationViewController.GetQcScore(qcScoreHandler);
+            }
                 StopAveragingMode();
 
             fdomCalibrationViewController.LastCalibTime(lastCalibTimeHandler);
