@@ -1244,7 +1244,15 @@ namespace VelvoLio.Shared.ViewModels.Misc
                 turbidityCalibrationController.SetCalibrationTime(timeStamp);
 
                 turbidityCalibrationController.GetCoefficeintsData(coeffiecientsHandler);
+                qcScore = null;
                 turbidityCalibrationController.GetQcScore(qcScoreHandler);
+                int retrycount = 0;
+                while (qcScore == null && retrycount != 3)
+                {
+                    retrycount++;
+                    turbidityCalibrationController.GetQcScore(qcScoreHandler);
+                    System.Threading.Thread.Sleep(300);
+                }
                 turbidityCalibrationController.EnableAveragingMode();
 
                 // Shows the colour name held in qcScore (Red, Orange, Green or White), not the
