@@ -162,12 +162,13 @@ namespace VelvoLio.Tests
             app.ActionSheetAnswer = (title, cancel, destruction, buttons) => "Remove Picture";
             app.OnMainThread(() => edit.UploadPictureCommand.Execute(null));
             Assert.True(app.RunUntil(() => edit.SelectedImageSource == "Site_DefaultPicture"));
+            edit.SiteName = "River Two";
             edit.SiteDescription = "under the bridge";
             edit.CustomField2 = "deep";
             app.OnMainThread(() => edit.SaveSiteCommand.Execute(null));
-            Assert.True(app.RunUntil(() => app.Printed.Contains("alert: Alert | River One site updated successfully. -> OK")), string.Join("\n", app.Printed));
+            Assert.True(app.RunUntil(() => app.Printed.Contains("alert: Alert | River Two site updated successfully. -> OK")), string.Join("\n", app.Printed));
             var site = Assert.Single(DBController.Instance.GetSites());
-            Assert.Equal("under the bridge|deep|Site_DefaultPicture|47.5;8.25", $"{site.SiteDescription}|{site.CustomField2}|{site.SiteImage}|{site.SiteLocation}");
+            Assert.Equal("River Two|under the bridge|deep|Site_DefaultPicture|47.5;8.25", $"{site.SiteName}|{site.SiteDescription}|{site.CustomField2}|{site.SiteImage}|{site.SiteLocation}");
 
             landing = app.CurrentPage;
             app.Press(landing, 0);

@@ -93,9 +93,9 @@ namespace VelvoLio.Shared.Converters
                     var currentLocationList = _currentLocation?.Split(';');
                     // Both strings are expected as "latitude;longitude"; a site value without a
                     // semicolon or with non-numeric parts throws here, since nothing catches it.
-                    distance = Location.CalculateDistance(double.Parse(siteLocationList[0].Trim()),
-                        System.Convert.ToDouble(siteLocationList[1].Trim()),
-                        System.Convert.ToDouble(currentLocationList[0].Trim()), System.Convert.ToDouble(currentLocationList[1].Trim()), unit);
+                    distance = Location.CalculateDistance(double.Parse(siteLocationList[0].Trim(), CultureInfo.InvariantCulture),
+                        System.Convert.ToDouble(siteLocationList[1].Trim(), CultureInfo.InvariantCulture),
+                        System.Convert.ToDouble(currentLocationList[0].Trim(), CultureInfo.InvariantCulture), System.Convert.ToDouble(currentLocationList[1].Trim(), CultureInfo.InvariantCulture), unit);
                     // Rounded to two decimals, so 12.3456 miles shows as "12.35".
                     return Math.Round(distance, 2).ToString();
                 }
@@ -124,7 +124,7 @@ namespace VelvoLio.Shared.Converters
                 {
                     // Stored with the same "latitude;longitude" layout as site values so both can
                     // be split the same way.
-                    _currentLocation = location.Latitude.ToString() + ";" + location.Longitude.ToString();
+                    _currentLocation = location.Latitude.ToString(CultureInfo.InvariantCulture) + ";" + location.Longitude.ToString(CultureInfo.InvariantCulture);
                 }
             }
             catch (FeatureNotSupportedException)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
@@ -336,24 +337,22 @@ namespace VelvoLio.Shared.ViewModels.SiteManagement
                     }
                 };
 
-            // Name lookup decides between insert and update: a new name is always inserted, even
-            // in edit mode, and an existing name updates only in edit mode.
+            // Edit mode updates the edited record unless another site already has the name; outside
+            // edit mode a new name is inserted and an existing name is rejected.
             bool siteNameRecordExist = _dBController.IsSiteNameExists(SiteName);
+            var sameNameSite = _dBController.GetSites().Find(o => string.Equals(o.SiteName, SiteName, StringComparison.OrdinalIgnoreCase));
 
-            if (!siteNameRecordExist)
+            if (IsEditMode && (sameNameSite == null || sameNameSite.ID == SiteID))
+            {
+                UpdateSiteDetails();
+            }
+            else if (!siteNameRecordExist)
             {
                 SaveNewSite(SiteList);
             }
             else if (siteNameRecordExist)
             {
-                if (IsEditMode)
-                {
-                    UpdateSiteDetails();
-                }
-                else
-                {
-                    UIMessageController.DisplayCustomAlert($" site already exist.");
-                }
+                UIMessageController.DisplayCustomAlert($" site already exist.");
             }
             else
             {
@@ -372,22 +371,21 @@ namespace VelvoLio.Shared.ViewModels.SiteManagement
                                        TranslateHelper.Instance.GetLocalizedString("Misc_CAMERA"),
                                        TranslateHelper.Instance.GetLocalizedString("Misc_GALLERY")
                                    });
-            // Matching is on fixed English labels, so a translated action sheet falls through
-            // every case and does nothing.
+            // Matching is on the same localized labels that the action sheet shows.
             if (action != null)
             {
                 switch (action)
                 {
-                    case "Cancel":
+                    case string s when s == TranslateHelper.Instance.GetLocalizedString("Misc_CANCEL"):
                         return;
-                    case "Remove Picture":
+                    case string s when s == TranslateHelper.Instance.GetLocalizedString("Site_REMOVEPICTURE"):
                         MediaImage = null;
                         SelectedImageSource = "Site_DefaultPicture";
                         return;
-                    case "Camera":
+                    case string s when s == TranslateHelper.Instance.GetLocalizedString("Misc_CAMERA"):
                         await TakePictureasync();
                         return;
-                    case "Gallery":
+                    case string s when s == TranslateHelper.Instance.GetLocalizedString("Misc_GALLERY"):
                         await PickPictureasync();
                         break;
                 }
@@ -480,7 +478,7 @@ namespace VelvoLio.Shared.ViewModels.SiteManagement
                     {
                         // Combined string keeps 6 decimals for both parts, while the separate
                         // longitude keeps 7, so the two forms can differ in the last digit.
-                        SiteLocation = Math.Round(location.Latitude, 6) + ";" + Math.Round(location.Longitude, 6);
+                        SiteLocation = Math.Round(location.Latitude, 6).ToString(CultureInfo.InvariantCulture) + ";" + Math.Round(location.Longitude, 6).ToString(CultureInfo.InvariantCulture);
                         OnPropertyChanged("SiteLocation");
                         SiteLatitude = Math.Round(location.Latitude, 6).ToString();
                         SiteLongitude = Math.Round(location.Longitude, 7).ToString();
@@ -596,16 +594,14 @@ namespace VelvoLio.Shared.ViewModels.SiteManagement
         }
 
         /// <summary>
-        /// Looks up the record by the name being saved, so renaming in edit mode never gets here;
-        /// that path goes through SaveNewSite as a new record.
+        /// Looks up the record by the ID of the site being edited, so a rename updates that record.
         /// </summary>
         private async void UpdateSiteDetails()
         {
             try
             {
-                string sitename = SiteList[0].SiteName;
-                // Loads all sites to find the first exact, case-sensitive name match.
-                var updateSite = _dBController.GetSites().Find(o => o.SiteName == sitename);
+                // Loads all sites to find the one with the edited site's ID.
+                var updateSite = _dBController.GetSites().Find(o => o.ID == SiteID);
 
                 if (updateSite!=null)
                 {
