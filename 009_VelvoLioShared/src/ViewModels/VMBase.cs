@@ -143,7 +143,7 @@ namespace VelvoLio.Shared.ViewModels
 
         public async Task PushPageToMasterDetailAsync(Page page)
         {
-            await Task.Run(() => { PushPageToMasterDetail(page); });
+            await Device.InvokeOnMainThreadAsync(() => { PushPageToMasterDetail(page); });
         }
 
         public void PushPageToMasterDetail(Page page)
