@@ -163,7 +163,7 @@ namespace VelvoLio.Shared.Views
 			        return;
 			    }
 
-                if (isDisplayMemberSet && SelectedValue != null)
+                if (!string.IsNullOrWhiteSpace(SelectedValuePath) && SelectedValue != null)
                 {
                     InternalSelectedValueChanged();
                     return;
@@ -282,11 +282,14 @@ namespace VelvoLio.Shared.Views
                     }
 				}
 			} else if (e.Action == NotifyCollectionChangedAction.Replace) {
+				var position = e.NewStartingIndex;
 				foreach (var item in e.NewItems) {
                     if (isDisplayMemberSet) {
                         var prop = item.GetType().GetRuntimeProperty(DisplayMemberPath);
 
-                        pkr.Items.Remove(prop.GetValue(item).ToString());
+                        var index = position++;
+                        if (index > -1 && index < pkr.Items.Count)
+                            pkr.Items[index] = prop.GetValue(item).ToString();
                     } else {
                         var index = pkr.Items.IndexOf(item.ToString());
 
