@@ -52,6 +52,8 @@ namespace VelvoLio.Shared.Views
         static void OnItemsSourceChanged(BindableObject bindable, object oldvalue, object newvalue)
         {
             var page = bindable as PickerTextView;
+            var selected = page.SelectedItem;
+            page.pkr.SelectedIndexChanged -= page.OnSelectedIndexChanged;
             page.pkr.Items.Clear();
 
             if (newvalue != null)
@@ -63,6 +65,10 @@ namespace VelvoLio.Shared.Views
                     page.pkr.Items.Add(item.ToString());
                 }
             }
+
+            page.pkr.SelectedIndexChanged += page.OnSelectedIndexChanged;
+            if (selected != null)
+                page.pkr.SelectedIndex = page.pkr.Items.IndexOf(selected.ToString());
         }
 
         public static readonly BindableProperty SelectedItemProperty = BindableProperty.Create("SelectedItem", typeof(object), typeof(PickerTextView), default(object), BindingMode.TwoWay, null, OnSelectedItemChanged);
