@@ -16,7 +16,7 @@ using Xunit;
 
 namespace VelvoLio.Tests
 {
-    /// <summary>Issue 17: app settings (general, parameters) and contact support.</summary>
+    /// <summary>App settings (general, parameters) and contact support.</summary>
     public class AppSettingsTests
     {
         [Fact]

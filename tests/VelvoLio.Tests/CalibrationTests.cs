@@ -15,7 +15,7 @@ using Xunit;
 
 namespace VelvoLio.Tests
 {
-    /// <summary>Issue 12: calibration — reach it, calibrate turbidity, DO and fDOM, records, factory reset, notes.</summary>
+    /// <summary>Calibration — reach it, calibrate turbidity, DO and fDOM, records, factory reset, notes.</summary>
     public class CalibrationTests
     {
         private const string Factory = "<Factory Calibrated>";

@@ -20,7 +20,7 @@ using Xunit;
 
 namespace VelvoLio.Tests
 {
-    /// <summary>Issue 9: scan, connect, auto-connect, connection details, disconnect, interruption.</summary>
+    /// <summary>Scan, connect, auto-connect, connection details, disconnect, interruption.</summary>
     public class ConnectTests : IDisposable
     {
         private const string SondeName = "talrarel Sonde 19A054320";

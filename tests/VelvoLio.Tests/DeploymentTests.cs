@@ -15,7 +15,7 @@ using Xunit;
 
 namespace VelvoLio.Tests
 {
-    /// <summary>Issue 13: deployment templates, reached from the side menu.</summary>
+    /// <summary>Deployment templates, reached from the side menu.</summary>
     public class DeploymentTests
     {
         [Fact]

@@ -14,7 +14,7 @@ using Xunit;
 
 namespace VelvoLio.Tests
 {
-    /// <summary>Issue 11: the user lists the devices of the network (menu "Device Setting"), opens one, and reads and
+    /// <summary>The user lists the devices of the network (menu "Device Setting"), opens one, and reads and
     /// changes its settings on the sonde.</summary>
     public class DeviceSettingsTests
     {

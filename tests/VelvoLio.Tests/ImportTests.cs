@@ -10,7 +10,7 @@ using Xunit;
 
 namespace VelvoLio.Tests
 {
-    /// <summary>Issue 14: import sonde data and transfer .bin files.</summary>
+    /// <summary>Import sonde data and transfer .bin files.</summary>
     public class ImportTests
     {
         private const string BinName = "EXO_19A054320_241213_100000.bin";

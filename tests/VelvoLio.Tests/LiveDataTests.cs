@@ -22,7 +22,7 @@ using Xunit;
 
 namespace VelvoLio.Tests
 {
-    /// <summary>Issue 10: live data on the dashboard of a connected sonde: readings, interval, edit parameters,
+    /// <summary>Live data on the dashboard of a connected sonde: readings, interval, edit parameters,
     /// record, wiper.</summary>
     public class LiveDataTests : IDisposable
     {

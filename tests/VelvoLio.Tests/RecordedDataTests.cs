@@ -10,7 +10,7 @@ using Xunit;
 
 namespace VelvoLio.Tests
 {
-    /// <summary>Issue 15: recorded data — list, search, view, delete, transfer (on the CSV the import made).</summary>
+    /// <summary>Recorded data — list, search, view, delete, transfer (on the CSV the import made).</summary>
     public class RecordedDataTests
     {
         private const string BinName = "EXO_19A054320_241213_100000.bin";

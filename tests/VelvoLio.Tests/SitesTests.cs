@@ -17,7 +17,7 @@ using Xunit;
 
 namespace VelvoLio.Tests
 {
-    /// <summary>Issue 16: sites — create, list, search, details, edit, delete, transfer.</summary>
+    /// <summary>Sites — create, list, search, details, edit, delete, transfer.</summary>
     public class SitesTests
     {
         [Fact]

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace VelvoLio.Tests
 {
-    /// <summary>Issue 7: the app starts as Android starts it.</summary>
+    /// <summary>The app starts as Android starts it.</summary>
     public class StartTests
     {
         [Fact]

@@ -17,7 +17,7 @@ using Xunit;
 
 namespace VelvoLio.Tests
 {
-    /// <summary>Issue 8: sign up, sign in, login settings, the welcome popup and the offline menu.</summary>
+    /// <summary>Sign up, sign in, login settings, the welcome popup and the offline menu.</summary>
     public class UsersTests
     {
         [Fact]
