@@ -389,7 +389,7 @@ namespace VelvoLio.Shared.ViewModels.DataManagement
                     // row's keys are being renamed and removed as the loop runs.
                     if (userSelectedUnitParam.ParameterCode == 93)
                     {
-                        var dynamicResistivityKey = collectionKeys.FirstOrDefault(c => c.StartsWith(string.Format("{0}", 18), StringComparison.Ordinal) 
+                        var dynamicResistivityKey = collectionKeys.FirstOrDefault(c => c.StartsWith("18", StringComparison.Ordinal) 
                         && c.EndsWith(sensorSerialNo, StringComparison.Ordinal));
                         object resValue = string.Empty;
                         if (dynamicResistivityKey != null && DynamicCollection[dynamicUnitIndex].ContainsKey(dynamicResistivityKey))

@@ -299,11 +299,11 @@ namespace VelvoLio.Shared.ViewModels.DataManagement
                         d.TryGetValue(key, out trnOrRDGvaluesFromCsv);
 
                         //if parameter is Resistivity
-                        if (param.ParameterCode == int.Parse("93"))
+                        if (param.ParameterCode == 93)
                         {
                             // The matching conductivity column is the one in the same row whose
                             // key starts with "18" and ends with the same serial suffix.
-                            string conductivityKey = all_Keys.FirstOrDefault(c => c.StartsWith(string.Format("{0}", int.Parse("18")), StringComparison.Ordinal)
+                            string conductivityKey = all_Keys.FirstOrDefault(c => c.StartsWith("18", StringComparison.Ordinal)
                                                                                   && c.EndsWith(sensorSerialNo, StringComparison.Ordinal));
                             object rdgvaluesfromCsv = string.Empty;
                             // Conductivity is read from the raw source rows, because the filtered
@@ -336,7 +336,7 @@ namespace VelvoLio.Shared.ViewModels.DataManagement
                                 d[key] = temp;
                             }
                         }
-                        else if (param.ParameterCode == int.Parse("97") || param.ParameterCode == int.Parse("98"))
+                        else if (param.ParameterCode == 97 || param.ParameterCode == 98)
                         {
                             // Codes 97 and 98 are only rounded, never converted to another unit.
                             if (trnOrRDGvaluesFromCsv != null && !string.IsNullOrEmpty(trnOrRDGvaluesFromCsv.ToString()))
