@@ -174,11 +174,6 @@ namespace VelvoLio.AndroidBTFramework.Controller
                 btConnection.Write(request);
                 System.Threading.Thread.Sleep(100);
                 response = btConnection.ReadForImportSondeFile()?.ToArray();
-
-                if (response != null)
-                {
-                    int bytesRead = response.Count();
-                }
             }
             catch (Java.IO.IOException e)
             {
