@@ -19,7 +19,7 @@ namespace VelvoLio.Tests
 {
     /// <summary>
     /// The app's link as the head sets it up: CommunicationController over the Android Bluetooth
-    /// controller (001), which finds and connects to the stand-in sonde.
+    /// controller (VelvoLio.AndroidBTFramework), which finds and connects to the stand-in sonde.
     /// </summary>
     public class CommunicationTests : IDisposable
     {
