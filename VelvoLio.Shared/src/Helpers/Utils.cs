@@ -207,7 +207,6 @@ namespace VelvoLio.Shared.Helpers
         /// </summary>
         public List<Dictionary<string, object>> GetCsvData(List<string> filePaths)
         {
-            string completeRecord = string.Empty;
             var allRows = new List<Dictionary<string, object>>();
             HashSet<string> keysToBeFiltered = new HashSet<string>
             {
@@ -257,9 +256,8 @@ namespace VelvoLio.Shared.Helpers
                     // GetRecords yields lazily, so the rows must be serialized here while the
                     // reader is still open.
                     var records = csv.GetRecords<dynamic>();
-                    completeRecord = JsonConvert.SerializeObject(records);
                     // Each file's rows are parsed on their own and added to the merged list.
-                    allRows.AddRange(JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(completeRecord));
+                    allRows.AddRange(JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(JsonConvert.SerializeObject(records)));
                 }
             }
             return allRows;
