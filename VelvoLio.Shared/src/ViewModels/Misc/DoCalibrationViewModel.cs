@@ -1004,21 +1004,19 @@ namespace VelvoLio.Shared.ViewModels.Misc
         }
 
         /// <summary>
-        /// This method uses First on the CalibPoint 1 and CalibPoint 2 entries. When the list is
-        /// missing or lacks either entry, the message is shown without ranges.
+        /// This method looks up the CalibPoint 1 and CalibPoint 2 entries. When the list is missing
+        /// or lacks either entry, the message is shown without ranges.
         /// </summary>
         private string GetStandardValueNotInRangeMessage()
         {
-            if (standardValuesRange == null
-                || !standardValuesRange.Any(a => a.CalibPoint == 1)
-                || !standardValuesRange.Any(a => a.CalibPoint == 2))
+            var sensorCalibrationPoint1 = standardValuesRange?.FirstOrDefault(a => a.CalibPoint == 1);
+
+            var sensorCalibrationPoint2 = standardValuesRange?.FirstOrDefault(a => a.CalibPoint == 2);
+
+            if (sensorCalibrationPoint1 == null || sensorCalibrationPoint2 == null)
             {
                 return "Standard value is outside of acceptable range";
             }
-
-            var sensorCalibrationPoint1 = standardValuesRange.First(a => a.CalibPoint == 1);
-
-            var sensorCalibrationPoint2 = standardValuesRange.First(a => a.CalibPoint == 2);
 
             var minMaxFormat = "[{0} - {1}]";
 
