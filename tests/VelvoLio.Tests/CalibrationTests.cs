@@ -182,6 +182,9 @@ namespace VelvoLio.Tests
             wizard.ApplyCommand.Execute(null);
             Assert.True(app.RunUntil(() => wizard.IsCompleteCalibPoint, 15));
             Assert.Equal(new byte[] { 0 }, app.Sonde.Register(fdom, 0, 46, 7));
+            // Closing the wizard ends its averaging re-send, which would otherwise reach the next test's sonde.
+            wizard.CalcelCommand.Execute(null);
+            Assert.True(app.RunUntil(() => app.CurrentPage is FdomCalibration));
         }
 
         [Fact]
