@@ -2,8 +2,7 @@ namespace VelvoLio.Common
 {
     /// <summary>
     /// KeyValue holds the protocol code for the parameter and differs from the enum number, so look
-    /// up the attribute rather than casting. Codes are not unique: ConduScm and
-    /// AbsolutePressurepsia both carry 0x0023, so a reverse lookup by code cannot tell them apart.
+    /// up the attribute rather than casting.
     /// Members are numbered 0 to 32 in list order, so inserting a member shifts every later value.
     /// </summary>
     public enum AdaptiveLoggingParameter
@@ -17,7 +16,7 @@ namespace VelvoLio.Common
         [EnumValueData(Name = "Temperature (℃)", KeyValue = "0x000E")]
         TemperatureC = 2,
 
-        [EnumValueData(Name = "Cond (µS/cm)", KeyValue = "0x0023")]
+        [EnumValueData(Name = "Cond (µS/cm)", KeyValue = "0x0012")]
         ConduScm = 3,
 
         [EnumValueData(Name = "Sal (psu)", KeyValue = "0x0013")]

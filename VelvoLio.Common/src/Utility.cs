@@ -367,12 +367,11 @@ namespace VelvoLio.Common
         }
 
         /// <summary>
-        /// Gives the payload length stored in bytes 15 and 16 of the 17-byte header. BitConverter
-        /// reads these in the platform's byte order, not big-endian.
+        /// Gives the big-endian payload length stored in bytes 15 and 16 of the 17-byte header.
         /// </summary>
         public int GetDataLength(byte[] data)
         {
-            return BitConverter.ToInt16(new byte[] { data[15], data[16] }, 0);
+            return new byte[] { data[15], data[16] }.ToUshortFromBigEndian();
         }
 
         /// <summary>
@@ -390,9 +389,9 @@ namespace VelvoLio.Common
         /// </summary>
         /// <param name="data">byte array to convert</param>
         /// <returns>an integer converted to header link id pair</returns>
-        public ushort GetU32FromByteArray(byte[] data)
+        public uint GetU32FromByteArray(byte[] data)
         {
-            return new byte[] { data[17], data[18], data[19], data[20] }.ToUshortFromBigEndian();
+            return new byte[] { data[17], data[18], data[19], data[20] }.ToUintFromBigEndian();
         }
 
         /// <summary>

@@ -57,6 +57,21 @@ namespace VelvoLio.Tests
         }
 
         [Fact]
+        public void ReplyLengthAndThirtyTwoBitValuesAreReadBigEndian()
+        {
+            var received = new List<GenericDataModel>();
+            EventHandler handler = (sender, e) => received.Add((GenericDataModel)e);
+            byte[] routeRequest = RequestHandler.Instance.GetRequestBytes(0, 45, null, new List<byte>(), handler, typeof(object));
+            ResponseHandler.Instance.GetData<object>(Reply(routeRequest, 0x11, 0x90, 0xD4, 0x30, 0, 0, 0, 0, 0, 0,
+                                                                         0x21, 0x90, 0xD4, 0x31, 0x11, 0x90, 0xD4, 0x30, 1, 1));
+
+            var routes = Assert.IsType<RouteTableEntryModel[]>(Assert.Single(received).Response);
+            Assert.Equal(2, routes.Length);
+            Assert.Equal(0x1190D430, routes[1].ParentAddress);
+            Assert.Equal(115200u, Utility.Instance.GetU32FromByteArray(Reply(routeRequest, 0, 1, 0xC2, 0)));
+        }
+
+        [Fact]
         public void BinaryFileSessionKeepsTheRecordsWhoseCrcMatches()
         {
             var typeRecord = new List<byte> { 7, 4, 2, 0, 0, 0x70, 0x41, 1, 3, 1, 0, 3, 0, 1, 0, 7, 2, 0, 10, 0, 3, 0, 1, 0, 0, 0 };

@@ -17,7 +17,7 @@ namespace VelvoLio.Commands.Specific.SOADCP
             // bytes long.
             rawData.RemoveRange(17, 4);
             var stopParity= Utility.Instance.GetU32FromByteArray(rawData.ToArray());
-            return new ushort[] { baudrate, stopParity };
+            return new uint[] { baudrate, stopParity };
         }
     }
 }
