@@ -271,8 +271,9 @@ namespace VelvoLio.Tests
             notes.Notes = "Wiper brush replaced";
             notes.FactoryCalibrateCommand.Execute(null);
 
-            Assert.True(app.RunUntil(() => app.CurrentPage is CalibrateParameterDetailPage, 15));
-            Assert.Contains("alert: Alert | Factory calibration complete -> OK", app.Printed);
+            // The alert is queued on the main thread before the page pops, so it can be shown after the pop.
+            Assert.True(app.RunUntil(() => app.Printed.Contains("alert: Alert | Factory calibration complete -> OK"), 15));
+            Assert.True(app.RunUntil(() => app.CurrentPage is CalibrateParameterDetailPage));
             Assert.Equal(new DateTime(1970, 1, 1), app.Sonde.CalibrationTime(app.Sonde.Modules[3], parameter.DeviceMeasurement[1]));
             Assert.Equal(new DateTime(1970, 1, 1), parameter.LastCalibrationDate);
             app.TapMenu("Calibration", "Calibrate Records");
